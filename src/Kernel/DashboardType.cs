@@ -1,0 +1,7 @@
+namespace MelraLin.Kernel
+{
+	/// <summary>
+	/// Dashboard categories.
+	/// </summary>
+	public enum DashboardType { General, System, Hidden }
+}
