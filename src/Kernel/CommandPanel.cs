@@ -1,5 +1,4 @@
 using MelraLin.Utils;
-using MelraLin.Translation;
 
 namespace MelraLin.Kernel
 {

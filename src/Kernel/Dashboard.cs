@@ -6,7 +6,6 @@ using System.Collections;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Data;
-using MelraLin.Translation;
 using MelraLin.Utils;
 
 

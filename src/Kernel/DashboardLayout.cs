@@ -178,7 +178,7 @@ namespace MelraLin.Kernel
 			// A zone with no matching layout cell or a non-content cell is skipped, and its parts
 			// are not drawn.
 			Cell cell				=	_CurrentLayout.FindCell(Zone.Number);
-			if(cell == null || cell.Type != CellType.Content)
+			if(cell == null || cell.Type != CellTypeEnum.Zone)
 				return null;
 
 			Control	result		=	_DashboardContainer.FindControl("Cell_" + Zone.Number);

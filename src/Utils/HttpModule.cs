@@ -13,8 +13,8 @@ namespace MelraLin.Utils
 
 		public void Init(HttpApplication context)
 		{
-			context.BeginRequest += new EventHandler(Application_BeginRequest);
-			context.EndRequest   += new EventHandler(Application_EndRequest);
+			context.BeginRequest += new System.EventHandler(Application_BeginRequest);
+			context.EndRequest   += new System.EventHandler(Application_EndRequest);
 		}
 
 		private void Application_BeginRequest(Object source, EventArgs e)
