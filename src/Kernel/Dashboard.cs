@@ -284,7 +284,7 @@ namespace MelraLin.Kernel
 			// it in the list.
 			_WebParts.Add(newWebPart);
 
-			string						procedureName		=	"sp_DeleteAnObject";
+			string						procedureName		=	"sp_AddAnObject";
 			SqlConnection				sqlConnection		=	new SqlConnection(Workspace.Current.Connection.String);
 			sqlConnection.Open();
 			SqlCommand					sqlCommand			=	new SqlCommand(procedureName, sqlConnection);
@@ -317,9 +317,9 @@ namespace MelraLin.Kernel
 			}
 			sqlCommand.Parameters.Add("@oParentID", SqlDbType.VarChar, 200).Value					=	dashID;
 
-			sqlCommand.Parameters.Add("@oPath", SqlDbType.Int).Value								=	newWebPart.Path;
+			sqlCommand.Parameters.Add("@oPath", SqlDbType.VarChar, 200).Value						=	newWebPart.Path;
 
-			sqlCommand.ExecuteNonQuery();
+			newWebPart.OID				=	Convert.ToString(sqlCommand.ExecuteScalar());
 
 			sqlConnection.Close();
 		}
@@ -336,7 +336,7 @@ namespace MelraLin.Kernel
 			newDashboard.ID				=	newDashboard.ID.Replace(".", "_");
 			_Dashboards.Add(newDashboard);
 			
-			string						procedureName		=	"sp_DeleteAnObject";
+			string						procedureName		=	"sp_AddAnObject";
 			SqlConnection				sqlConnection		=	new SqlConnection(Workspace.Current.Connection.String);
 			sqlConnection.Open();
 			SqlCommand					sqlCommand			=	new SqlCommand(procedureName, sqlConnection);
@@ -368,9 +368,9 @@ namespace MelraLin.Kernel
 			}
 			sqlCommand.Parameters.Add("@oParentID", SqlDbType.VarChar, 200).Value						=	dashID;
 
-			sqlCommand.Parameters.Add("@oPath", SqlDbType.Int).Value									=	"";
+			sqlCommand.Parameters.Add("@oPath", SqlDbType.VarChar, 200).Value							=	"";
 
-			sqlCommand.ExecuteNonQuery();
+			newDashboard.OID			=	Convert.ToString(sqlCommand.ExecuteScalar());
 
 			sqlConnection.Close();
 		}

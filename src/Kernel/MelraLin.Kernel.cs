@@ -749,8 +749,13 @@ namespace MelraLin.Kernel
 		}
 		#endregion
 
+		/// <summary>
+		/// Writes the portal to the content file, which also drops the cached portal through its
+		/// file dependency.
+		/// </summary>
 		public void Save()
 		{
+			GetXmlDocument().Save(HttpContext.Current.Server.MapPath(Settings.WorkspaceRoot + Settings.PortalSettingsPath + Settings.PortalBuilderContentFile));
 		}
 
 		/// <summary>
@@ -776,7 +781,7 @@ namespace MelraLin.Kernel
 			_Dashboards.Add(newDashboard);
 
 			//Database Version Only
-			string strSQL = "sp_DeleteAnObject";
+			string strSQL = "sp_AddAnObject";
 			SqlConnection cn = new SqlConnection(Workspace.Current.Connection.String);
 			cn.Open();
 			SqlCommand cmd = new SqlCommand(strSQL, cn);
@@ -797,8 +802,8 @@ namespace MelraLin.Kernel
 			cmd.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value = false; 
 			int parentID = 0; if(newDashboard.Parent != null) parentID = int.Parse(newDashboard.Parent.OID);
 			cmd.Parameters.Add("@oParentID", SqlDbType.NVarChar, 200).Value = parentID; 
-			cmd.Parameters.Add("@oPath", SqlDbType.Int, 4).Value = ""; 
-			cmd.ExecuteNonQuery();
+			cmd.Parameters.Add("@oPath", SqlDbType.NVarChar, 200).Value = ""; 
+			newDashboard.OID = Convert.ToString(cmd.ExecuteScalar());
 			cn.Close();
 		}
 
