@@ -10,6 +10,7 @@ INSERT INTO Objects (ObjectValue, Name, ObjectTypeID, WorkspaceID, IsCorporative
 	('dash_Private', 'Private', 1, 1, 0, 0, 1, 0, 0, 'Private', 0, 0, ''),
 	('__Shared__', 'MasterPage', 1, 1, 0, 0, 1, 0, 0, '', 0, 0, ''),
 	('dash_Data', 'Data', 1, 1, 0, 0, 1, 0, 0, 'Data', 0, 0, ''),
+	('dash_SessionExpired', 'SessionExpired', 1, 1, 0, 0, 1, 0, 0, 'Not available', 0, 0, ''),
 	('wp_Welcome', 'HtmlViewer', 2, 1, 0, 0, 1, 1, 2, 'Welcome', 0, 1, 'HtmlViewer.ascx'),
 	('wp_News', 'HtmlViewer', 2, 1, 0, 0, 1, 1, 1, 'News', 0, 1, 'HtmlViewer.ascx'),
 	('wp_Links', 'HtmlViewer', 2, 1, 0, 0, 1, 2, 0, 'Links', 0, 1, 'HtmlViewer.ascx'),
@@ -18,7 +19,8 @@ INSERT INTO Objects (ObjectValue, Name, ObjectTypeID, WorkspaceID, IsCorporative
 	('wp_About', 'HtmlViewer', 2, 1, 0, 0, 1, 1, 0, 'About', 0, 3, 'HtmlViewer.ascx'),
 	('wp_Secret', 'HtmlViewer', 2, 1, 0, 0, 1, 1, 0, 'Secret', 0, 4, 'HtmlViewer.ascx'),
 	('wp_Banner', 'HtmlViewer', 2, 1, 0, 0, 1, 0, 0, 'Banner', 0, 5, 'HtmlViewer.ascx'),
-	('wp_Objects', 'ObjectList', 2, 1, 0, 0, 1, 1, 0, 'Objects', 0, 6, 'ObjectList.ascx');
+	('wp_Objects', 'ObjectList', 2, 1, 0, 0, 1, 1, 0, 'Objects', 0, 6, 'ObjectList.ascx'),
+	('wp_Expired', 'HtmlViewer', 2, 1, 0, 0, 1, 1, 0, 'Not available', 0, 7, 'HtmlViewer.ascx');
 
 INSERT INTO Permissions (WorkspaceID, UserID, ObjectValue, [Create], [Read], [Update], [Delete], [Execute]) VALUES
 	(1, 1, 'dash_Private', 0, 0, 0, 0, 0),
