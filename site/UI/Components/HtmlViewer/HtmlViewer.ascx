@@ -14,6 +14,14 @@
 		base.OnLoad(e);
 	}
 
+	/// <summary>
+	/// ShowPage shows the page the argument names.
+	/// </summary>
+	public override void HandleWebPartEvent(string Command, object Argument)
+	{
+		if (Command == "ShowPage") ShowPage((string)Argument);
+	}
+
 	protected void ShowPage(string HtmlFile)
 	{
 		string PagePath = Server.MapPath(Settings.WorkspaceRoot + Settings.UserPagesPath + Path.GetFileName("" + HtmlFile));
