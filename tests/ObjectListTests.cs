@@ -101,6 +101,12 @@ namespace MelraLin.Tests
 			Assert.Equal("About", Browser.Heading);
 			Assert.Contains("The objects of the workspace", Browser.Cell(1));
 			Assert.DoesNotContain("A portal kernel on ASP.NET Web Forms.", Browser.Html);
+
+			// The switched dashboard lasts across postbacks, not into a new request.
+			Browser.PostBack();
+			Assert.Equal("About", Browser.Heading);
+			Browser.Get("default.aspx?ID=dash_Home");
+			Assert.Equal("Home", Browser.Heading);
 		}
 	}
 }

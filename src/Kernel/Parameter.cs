@@ -118,7 +118,7 @@ namespace MelraLin.Kernel {
 
 		public override string ToString() {
 			switch (_Value.GetType().Name) {
-				case "Float":
+				case "Single":
 					return ((float)_Value).ToString(NumberFormatInfo.InvariantInfo);
 				case "Double":
 					return ((double)_Value).ToString(NumberFormatInfo.InvariantInfo);

@@ -257,7 +257,7 @@ namespace MelraLin.Kernel
                 { // fing the item tag with culture prefix tag
                     XmlNode xnItemValue = xnItem.SelectSingleNode(_CulturePrefix);
                     // if there is no tag of this culture in xml file then return default culture preix tag
-                    if (xnItemValue == null) xnItemValue = xnItem.SelectSingleNode(_DefaultCulturePrefix);
+                    if (xnItemValue == null) xnItemValue = xnItem.SelectSingleNode(_DefaultCulturePrefix.ToLower());
                     if (xnItemValue != null) strTranslation = xnItemValue.InnerText;
                 }
                 // An empty translation text counts as missing, so the caller's default value is

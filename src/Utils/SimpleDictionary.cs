@@ -106,8 +106,13 @@ namespace MelraLin.Utils
 
 		#region ICollection Members
 
+		/// <summary>
+		/// Copies the entries as DictionaryEntry values, in insertion order.
+		/// </summary>
 		public virtual void CopyTo(Array array, int index)
 		{
+			foreach ( CollectionItem item in _Items )
+				array.SetValue( new DictionaryEntry( item.Key, item.Value ), index++ );
 		}
 
 		public virtual int Count
@@ -130,16 +135,16 @@ namespace MelraLin.Utils
 		#region IEnumerable Members
 
 		/// <summary>
-		/// Both enumerators return null, so foreach over this dictionary throws.
+		/// Both enumerators give the entries as DictionaryEntry values, in insertion order.
 		/// </summary>
 		IDictionaryEnumerator IDictionary.GetEnumerator()
 		{
-			return null;
+			return new ItemEnumerator( _Items );
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			return null;
+			return new ItemEnumerator( _Items );
 		}
 
 		#endregion
@@ -229,6 +234,53 @@ namespace MelraLin.Utils
 		}
 
 		#endregion
+	}
+
+	/// <summary>
+	/// Walks SimpleDictionary's entries in insertion order.
+	/// </summary>
+	class ItemEnumerator : IDictionaryEnumerator
+	{
+		IEnumerator _Items;
+
+		public ItemEnumerator( ArrayList Items )
+		{
+			_Items = Items.GetEnumerator();
+		}
+
+		public DictionaryEntry Entry
+		{
+			get
+			{
+				CollectionItem item = (CollectionItem) _Items.Current;
+				return new DictionaryEntry( item.Key, item.Value );
+			}
+		}
+
+		public object Key
+		{
+			get { return Entry.Key; }
+		}
+
+		public object Value
+		{
+			get { return Entry.Value; }
+		}
+
+		public object Current
+		{
+			get { return Entry; }
+		}
+
+		public bool MoveNext()
+		{
+			return _Items.MoveNext();
+		}
+
+		public void Reset()
+		{
+			_Items.Reset();
+		}
 	}
 
 	public class ItemComparer : IComparer

@@ -1,0 +1,53 @@
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using MelraLin.Kernel;
+using Xunit;
+
+namespace MelraLin.Tests
+{
+	/// <summary>
+	/// Texts looked up in Translations/&lt;name&gt;.xml by culture, with the default culture behind.
+	/// </summary>
+	public class TranslationTests
+	{
+		static string[] Lookups()
+		{
+			CultureInfo Original = Thread.CurrentThread.CurrentUICulture;
+			Language German = new Language();
+			German.Name = "Deutsch";
+			German.Identifier = 1031;
+			Translation.SetCulture(German);
+			string Culture = Thread.CurrentThread.CurrentUICulture.Name;
+			Translation Global = Translation.Globale;
+			string[] Result = {
+				Culture,
+				Global.Translate("You_are_here", "?"),
+				Global.Translate("nvg_FirstPage", "?"),
+				Global.Translate("Added_Key", "Added text"),
+				Global.Translate("Added_Key"),
+				new Translation("").Translate("Any", "default"),
+			};
+			German.Identifier = -5;
+			Translation.SetCulture(German);
+			string Invariant = Thread.CurrentThread.CurrentUICulture.Name;
+			Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = Original;
+			return new[] { string.Join("|", Result), Invariant };
+		}
+
+		[Fact]
+		public void TextsComeFromTheCurrentCultureThenTheDefaultAndUnknownKeysAreAdded()
+		{
+			SiteHost Host = SiteHost.Create();
+			string[] Result = Host.Run(Lookups);
+
+			Assert.Equal("de-DE|Sie sind hier:|First Page|Added text|Added text|default", Result[0]);
+			Assert.Equal("", Result[1]);
+			XmlDocument File = new XmlDocument();
+			File.Load(Path.Combine(Host.SiteDir, "Translations", "GlobalTranslations.xml"));
+			Assert.Equal("Added text", File.SelectSingleNode("/Items/Item[@name='Added_Key']/en").InnerText);
+			Assert.False(System.IO.File.Exists(Path.Combine(Host.SiteDir, "Translations", ".xml")));
+		}
+	}
+}
