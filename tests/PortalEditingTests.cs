@@ -92,6 +92,21 @@ namespace MelraLin.Tests
 			Assert.Equal("UI/Components/HtmlViewer/HtmlViewer.ascx", Part.ControlUrl);
 		}
 
+		static string[] DefaultTitles()
+		{
+			XmlDocument WithTitles = Portal.Current.GetXmlDocument(true, false);
+			XmlDocument Plain = Portal.Current.GetXmlDocument();
+			return new[] {
+				WithTitles.SelectSingleNode("/Dashboards/Dashboard[@id='dash_Home']/WebPart[@id='wp_News']/Title").InnerText,
+				(Plain.SelectSingleNode("//Dashboard[@id='dash_Home']/Title") == null).ToString() };
+		}
+
+		[Fact]
+		public void TheContentCarriesResolvedTitlesOnlyWhenAsked()
+		{
+			Assert.Equal(new[] { "News", "True" }, SiteHost.Create().Run(DefaultTitles));
+		}
+
 		static string[] AddWebPartRecordsItsFields()
 		{
 			WebPart Part = new WebPart();
