@@ -208,6 +208,11 @@ def split_statements(sql):
     return statements
 
 
+def fk_rule(action):
+    """sp_fkeys' UPDATE_RULE and DELETE_RULE: 0 cascade, 1 no action."""
+    return 0 if action == "CASCADE" else 1
+
+
 class Database:
     def __init__(self, path, schema, seed):
         sqlite3.register_converter("bit", lambda raw: bool(int(raw)))
@@ -255,8 +260,7 @@ class Database:
         return out, True
 
     def batch(self, sql):
-        out, ok = self.run(sql, {})
-        return out or done()
+        return self.run(sql, {})[0] or done()
 
     def rpc(self, name, params):
         lname = name.lower()
@@ -293,9 +297,8 @@ class Database:
                         continue
                     if pk_column is None:
                         pk_column = [c[1] for c in self.conn.execute("PRAGMA table_info([%s])" % pk_table) if c[5]][seq]
-                    rule = lambda r: 0 if r == "CASCADE" else 1
                     rows.append(("main", "dbo", pk_table, pk_column, "main", "dbo", fk_table, fk_column, seq + 1,
-                                 rule(on_update), rule(on_delete), "FK_%s_%s_%d" % (fk_table, pk_table, key_id),
+                                 fk_rule(on_update), fk_rule(on_delete), "FK_%s_%s_%d" % (fk_table, pk_table, key_id),
                                  "PK_%s" % pk_table, 7))
         return result_set(names, rows) + done(DONE_COUNT | DONE_MORE, len(rows), DONEINPROC)
 
