@@ -46,8 +46,11 @@ namespace MelraLin.Tests
 			PartStorageWrapper Again = new PartStorageWrapper(Written.DocumentElement);
 			Assert.Equal("Hello", ((TextBox)Again.Parameters[0]).DefaultValue);
 			Assert.Equal("TextBox", Written.SelectSingleNode("//Param[@name='Text']/@display").Value);
+			Assert.True(((CheckBox)Again.Parameters[1]).DefaultValue);
 			Assert.Equal(new[] { "S", "M", "L" }, ((SelectGroup)Again.Parameters[2]).Items);
-			Assert.IsType<CSSBox>(Again.Parameters[4]);
+			Assert.Equal(1, ((SelectGroup)Again.Parameters[2]).SelectedIndex);
+			Assert.Equal("#fff", ((ColorBox)Again.Parameters[3]).DefaultValue);
+			Assert.Equal("a{}", Assert.IsType<CSSBox>(Again.Parameters[4]).DefaultValue);
 
 			xdDocument.LoadXml("<PartStorage><Parameters><Param name='Odd' display='Slider' /></Parameters></PartStorage>");
 			Assert.Throws<NullReferenceException>(() => new PartStorageWrapper(xdDocument.DocumentElement));

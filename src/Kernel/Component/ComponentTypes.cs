@@ -193,12 +193,11 @@ namespace MelraLin.Kernel.Component
 			_DefaultValue = (strValue.ToUpper() == "TRUE" || strValue == "1");
 		}
 
-		/// <summary>
-		/// The default value is not written back, so a save and reload yields false.
-		/// </summary>
 		public override XmlNode GetXmlNode(XmlDocument xdDocument)
 		{
 			XmlNode xnParam = this.GetBaseXmlNode(xdDocument);
+			// Written as "1"/"0", which LoadFromXmlNode reads back.
+			CUtil.SetNodeValue(xnParam, "Value", (_DefaultValue?"1":"0"));
 			return xnParam;
 		}
 	}
@@ -226,12 +225,10 @@ namespace MelraLin.Kernel.Component
 			_DefaultValue = CUtil.GetNodeValue(xnItem, "Value");
 		}
 
-		/// <summary>
-		/// The default value is not serialised, so it is lost on a save and reload.
-		/// </summary>
 		public override XmlNode GetXmlNode(XmlDocument xdDocument)
 		{
 			XmlNode xnParam = this.GetBaseXmlNode(xdDocument);
+			CUtil.SetNodeValue(xnParam, "Value", _DefaultValue);
 			return xnParam;
 		}
 	}
@@ -259,12 +256,10 @@ namespace MelraLin.Kernel.Component
 			_DefaultValue = CUtil.GetNodeValue(xnItem, "Value");
 		}
 
-		/// <summary>
-		/// The default value is not serialised, so it is lost on a save and reload.
-		/// </summary>
 		public override XmlNode GetXmlNode(XmlDocument xdDocument)
 		{
 			XmlNode xnParam = this.GetBaseXmlNode(xdDocument);
+			CUtil.SetNodeValue(xnParam, "Value", _DefaultValue);
 			return xnParam;
 		}
 	}
@@ -440,14 +435,16 @@ namespace MelraLin.Kernel.Component
 			XmlNode xnParam = this.GetBaseXmlNode(xdDocument);
 			if (_Items == null) return xnParam;
 
-			foreach (string strOption in _Items)
+			for (int i = 0; i < _Items.Length; i++)
 			{
-				// Skipped items shift later indices, and no selected attribute is written, so
-				// SelectedIndex may not survive a save and reload.
+				string strOption = _Items[i];
+				// Skipped items shift later indices; the selected attribute goes on the option at
+				// SelectedIndex.
 				if (strOption == "") continue;		// empty Item, do not make it visible
 						
 				XmlNode xnOption = xdDocument.CreateElement("Option");
 				xnOption.InnerText = strOption;
+				if (i == _SelectedIndex) CUtil.SetNodeAttribute(xnOption, "selected", "1");
 				xnParam.AppendChild(xnOption);
 			}
 			return xnParam;
