@@ -36,7 +36,11 @@ namespace MelraLin.Tests
 			LayoutContainer Container = new LayoutContainer(xdDocument.DocumentElement);
 			XmlNode Blocks = new Converter(Container.Layout, 600, 300).Convert(xdDocument, 10, 10);
 			XmlNode Layout = new Constructor(Blocks.SelectSingleNode("Constructor"), 10, 10).GetXmlNode(xdDocument);
-			return new[] { Blocks.OuterXml, Describe(Container), Describe(new LayoutContainer(Layout)) };
+
+			xdDocument.LoadXml("<Layout><Row><Cell zone='1' /><Cell zone='2' /><Cell zone='3' /></Row></Layout>");
+			XmlNode Thirds = new Converter(new LayoutContainer(xdDocument.DocumentElement).Layout, 1000, 100).Convert(xdDocument, 10, 10);
+			XmlNode ThirdsLayout = new Constructor(Thirds.SelectSingleNode("Constructor"), 10, 10).GetXmlNode(xdDocument);
+			return new[] { Blocks.OuterXml, Describe(Container), Describe(new LayoutContainer(Layout)), Thirds.InnerXml, Describe(new LayoutContainer(ThirdsLayout)) };
 		}
 
 		[Fact]
@@ -52,6 +56,8 @@ namespace MelraLin.Tests
 				+ "</Constructor></Block></Constructor></Root>", Result[0]);
 			Assert.Equal("1:1x2:0.667x0.333:Top:0 2:2x1:0.333x0.667::0 3:1x1:0.333x0.333::0 empty:1x1:0.333x0.333::0 6:1x1:0.5x1::0 7:1x1:0.5x1::0 5:1x3:1x0.333::1", Result[1]);
 			Assert.Equal(Result[1], Result[2]);
+			Assert.Contains("left=\"330\" top=\"0\" w=\"339\"", Result[3]);
+			Assert.Equal("1:1x1:0.33x1::0 2:1x1:0.34x1::0 3:1x1:0.33x1::0", Result[4]);
 		}
 	}
 }

@@ -143,9 +143,10 @@ namespace MelraLin.Layout.Constructor
 			XmlNode Result = xdDocument.CreateElement ("Block");
 			int l = (int) Apply2GridX (left * _dW);
 			int t = (int) Apply2GridY (top * _dH);
-			// Minus one matches Block, which adds one back when reading w and h.
-			int w = (int) Apply2GridX (Cell.DX * _dW) - 1;
-			int h = (int) Apply2GridY (Cell.DY * _dH) - 1;
+			// The right and bottom edges are snapped too, so each block ends where the next
+			// begins. Minus one matches Block, which adds one back when reading w and h.
+			int w = (int) Apply2GridX ((left + Cell.DX) * _dW) - l - 1;
+			int h = (int) Apply2GridY ((top + Cell.DY) * _dH) - t - 1;
 			CUtil.SetNodeAttribute (Result, "id", "");
 			CUtil.SetNodeAttribute (Result, "zone", Cell.Zone.ToString ());
 			CUtil.SetNodeAttribute (Result, "left", l.ToString ());
