@@ -8,11 +8,11 @@ stored procedures that the schema file declares as
     CREATE PROCEDURE name @param type, ... AS <statements>
 The few T-SQL forms the callers send that SQLite lacks are mapped to their SQLite equal.
 
-    python3 stubs/sqlserver_standin.py [--port 1433] [--database FILE] [--schema db/schema.sql]
+    python3 stubs/sqlserver_standin.py [--port 1433] [--schema db/schema.sql]
                                        [--seed db/seed.sql] [--port-file FILE]
 
-It listens on 127.0.0.1 only and stops on SIGTERM or SIGINT. Schema and seed are applied when
-the database holds no table yet (always, for the default in-memory database).
+It listens on 127.0.0.1 only and stops on SIGTERM or SIGINT. The database lives in memory;
+schema and seed are applied at start.
 """
 import argparse
 import re
@@ -78,8 +78,7 @@ class Reader:
 
 
 # ---------------------------------------------------------------- parameters
-FIXED = {0x30: "<B", 0x32: "<B", 0x34: "<h", 0x38: "<i", 0x7F: "<q", 0x3B: "<f", 0x3E: "<d"}
-CHARS = {0xE7: "utf-16-le", 0xEF: "utf-16-le", 0xA7: "cp1252", 0xAF: "cp1252"}
+CHARS = {0xE7: "utf-16-le", 0xA7: "cp1252"}
 
 
 def read_plp(r):
@@ -96,30 +95,21 @@ def read_plp(r):
 def read_value(r):
     """One TYPE_INFO and its value, as SqlClient writes an RPC parameter."""
     kind = r.unpack("<B")
-    if kind == 0x1F:
-        return None
-    if kind in FIXED:
-        return r.unpack(FIXED[kind])
-    if kind in (0x26, 0x68, 0x6D):                      # INTN, BITN, FLTN
+    if kind in (0x26, 0x68):                            # INTN, BITN
         r.take(1)
         raw = r.take(r.unpack("<B"))
         if not raw:
             return None
-        if kind == 0x6D:
-            return struct.unpack("<f" if len(raw) == 4 else "<d", raw)[0]
         return int.from_bytes(raw, "little", signed=kind == 0x26)
-    if kind in CHARS or kind in (0xA5, 0xAD):           # character and binary types
+    if kind in CHARS:                                   # NVARCHAR, VARCHAR
         maxlen = r.unpack("<H")
-        if kind in CHARS:
-            r.take(5)
+        r.take(5)
         if maxlen == 0xFFFF:
             raw = read_plp(r)
         else:
             n = r.unpack("<H")
             raw = None if n == 0xFFFF else r.take(n)
-        if raw is None or kind not in CHARS:
-            return raw
-        return raw.decode(CHARS[kind])
+        return None if raw is None else raw.decode(CHARS[kind])
     raise ValueError("parameter type 0x%02X is not supported by the stand-in" % kind)
 
 
@@ -142,37 +132,26 @@ def column_type(values):
     present = [v for v in values if v is not None]
     if present and all(isinstance(v, bool) for v in present):
         return "bit"
-    if present and all(isinstance(v, int) and not isinstance(v, bool) for v in present):
-        return "int" if all(-2**31 <= v < 2**31 for v in present) else "bigint"
-    if present and all(isinstance(v, (int, float)) for v in present):
-        return "float"
-    if present and all(isinstance(v, bytes) for v in present):
-        return "binary"
+    if present and all(isinstance(v, int) for v in present):
+        return "int"
     return "nvarchar(max)" if any(len(str(v)) > 4000 for v in present) else "nvarchar"
 
 
 TYPE_INFO = {
-    "bit": b"\x68\x01", "int": b"\x26\x04", "bigint": b"\x26\x08", "float": b"\x6D\x08",
-    "binary": b"\xA5\xFF\xFF", "nvarchar": b"\xE7\x40\x1F" + COLLATION,
+    "bit": b"\x68\x01", "int": b"\x26\x04", "nvarchar": b"\xE7\x40\x1F" + COLLATION,
     "nvarchar(max)": b"\xE7\xFF\xFF" + COLLATION,
 }
 
 
 def encode_value(kind, value):
     if value is None:
-        if kind in ("binary", "nvarchar(max)"):
+        if kind == "nvarchar(max)":
             return struct.pack("<Q", 0xFFFFFFFFFFFFFFFF)
         return b"\xFF\xFF" if kind == "nvarchar" else b"\x00"
     if kind == "bit":
         return b"\x01" + bytes([1 if value else 0])
     if kind == "int":
         return b"\x04" + struct.pack("<i", value)
-    if kind == "bigint":
-        return b"\x08" + struct.pack("<q", value)
-    if kind == "float":
-        return b"\x08" + struct.pack("<d", float(value))
-    if kind == "binary":
-        return plp(value)
     raw = str(value).encode("utf-16-le")
     return plp(raw) if kind == "nvarchar(max)" else struct.pack("<H", len(raw)) + raw
 
@@ -192,7 +171,9 @@ def to_sqlite(sql):
     """Maps the T-SQL forms the callers and the schema use that SQLite lacks."""
     sql = re.sub(r"(?<![;\s])(\s+)SELECT\s+@@IDENTITY", r";\1SELECT @@IDENTITY", sql, flags=re.I)
     sql = re.sub(r"@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", sql, flags=re.I)
-    return re.sub(r"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", "INTEGER", sql, flags=re.I)
+    # AUTOINCREMENT: like SQL Server, SQLite then never hands out an identity value twice.
+    return re.sub(r"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT",
+                  sql, flags=re.I)
 
 
 def split_statements(sql):
@@ -214,24 +195,22 @@ def fk_rule(action):
 
 
 class Database:
-    def __init__(self, path, schema, seed):
+    def __init__(self, schema, seed):
         sqlite3.register_converter("bit", lambda raw: bool(int(raw)))
-        self.conn = sqlite3.connect(path, check_same_thread=False, isolation_level=None,
+        self.conn = sqlite3.connect(":memory:", check_same_thread=False, isolation_level=None,
                                     detect_types=sqlite3.PARSE_DECLTYPES)
         self.conn.execute("PRAGMA foreign_keys = ON")
         self.lock = threading.Lock()
         self.procedures = {}
-        fresh = not self.conn.execute("SELECT 1 FROM sqlite_master WHERE type = 'table'").fetchone()
         for batch in self.batches(schema):
             found = re.match(r"\s*CREATE\s+PROCEDURE\s+\[?(\w+)\]?(.*?)\bAS\b(.*)$", batch, re.I | re.S)
             if found:
                 params = re.findall(r"@(\w+)", found.group(2))
                 self.procedures[found.group(1).lower()] = (params, to_sqlite(found.group(3)))
-            elif fresh:
+            else:
                 self.conn.executescript(to_sqlite(batch))
-        if fresh:
-            for batch in self.batches(seed):
-                self.conn.executescript(to_sqlite(batch))
+        for batch in self.batches(seed):
+            self.conn.executescript(to_sqlite(batch))
 
     @staticmethod
     def batches(path):
@@ -319,9 +298,12 @@ def envchange(kind, new, old):
     return token(0xE3, bytes([kind]) + b_varchar(new) + b_varchar(old))
 
 
-def login_response():
+def login_response(login):
+    """Names the database that LOGIN7 asks for (ibDatabase, cchDatabase at offset 68), else master."""
+    offset, length = struct.unpack("<HH", login[68:72])
+    database = login[offset:offset + 2 * length].decode("utf-16-le") or "master"
     ack = token(0xAD, b"\x01" + bytes([0x74, 0, 0, 4]) + b_varchar("SQL Server stand-in") + bytes([15, 0, 7, 208]))
-    return (envchange(1, "IxdaTo", "master") + envchange(7, COLLATION, b"") + envchange(2, "us_english", "")
+    return (envchange(1, database, "master") + envchange(7, COLLATION, b"") + envchange(2, "us_english", "")
             + envchange(4, str(PACKET_SIZE), str(PACKET_SIZE)) + ack + done())
 
 
@@ -366,7 +348,7 @@ class Session(socketserver.BaseRequestHandler):
                 if kind == PRELOGIN:
                     self.send(prelogin_response())
                 elif kind == LOGIN7:
-                    self.send(login_response())
+                    self.send(login_response(data))
                 elif kind == BATCH:
                     r = Reader(data)
                     r.skip_all_headers()
@@ -389,14 +371,13 @@ class Server(socketserver.ThreadingTCPServer):
 def main():
     parser = argparse.ArgumentParser(description="SQL Server stand-in (TDS on SQLite)")
     parser.add_argument("--port", type=int, default=1433, help="0 picks a free port")
-    parser.add_argument("--database", default=":memory:")
     parser.add_argument("--schema")
     parser.add_argument("--seed")
     parser.add_argument("--port-file", help="written with the port once the stand-in listens")
     args = parser.parse_args()
 
     server = Server(("127.0.0.1", args.port), Session)
-    server.database = Database(args.database, args.schema, args.seed)
+    server.database = Database(args.schema, args.seed)
     port = server.server_address[1]
     signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))
     if args.port_file:

@@ -54,8 +54,11 @@ namespace MelraLin.Tests
 
 			Sales.Delete(Gone);
 			Dashboard.Move(Sales, Portal.FindDashboardByID("dash_Home"), Part);
+			Dashboard After = new Dashboard();
+			After.Name = "After";
+			Sales.Add(After);
 			Portal.Save();
-			return new[] { Sales.ID, Sales.OID, Region.ID, Region.OID, Gone.ID, Part.ID, Part.OID };
+			return new[] { Sales.ID, Sales.OID, Region.ID, Region.OID, Gone.ID, Part.ID, Part.OID, After.OID };
 		}
 
 		[Fact]
@@ -87,6 +90,7 @@ namespace MelraLin.Tests
 			WebPart Part = Saved.FindWebPartByID(PartID);
 			Assert.Equal("dash_Home", Part.Dashboard.ID);
 			Assert.Equal(IDs[6], Part.OID);
+			Assert.True(int.Parse(IDs[7]) > int.Parse(IDs[6]));
 			Assert.Equal(2, Part.Zone);
 			Assert.False(Part.Visible);
 			Assert.Equal("UI/Components/HtmlViewer/HtmlViewer.ascx", Part.ControlUrl);
