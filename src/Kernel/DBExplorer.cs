@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Collections;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.Web;
 using System.Web.UI.WebControls;
 namespace MelraLin.Kernel
@@ -32,7 +33,8 @@ namespace MelraLin.Kernel
 
 		public static SqlConnection db_connect(string server) 
 		{   
-			if (server == "") server = "Server=dbserver.example\\SQLSERVER;initial catalog=PortalDatabase;user id=portaluser;password=<password>";
+			// An empty server takes the connection string of the DBExplorerConnection setting.
+			if (server == "") server = ConfigurationManager.AppSettings["DBExplorerConnection"];
 			SqlConnection myConnection = new SqlConnection(server);    	
 			myConnection.Open();
 			return myConnection;

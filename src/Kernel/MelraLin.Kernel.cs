@@ -7,6 +7,7 @@ using System.Web.Caching;
 using System.Web.UI;
 using System.Data;
 using System.Data.SqlClient;
+using System.Configuration;
 using System.IO;
 
 namespace MelraLin.Kernel
@@ -1239,16 +1240,16 @@ namespace MelraLin.Kernel
         #endregion
 
 		/// <summary>
-		/// Points the current workspace at a local standalone database and sets workspace and user
-		/// ID to 1.
+		/// Points the current workspace at a local standalone database, logging in with the
+		/// StandaloneUserName and StandalonePassword settings, and sets workspace and user ID to 1.
 		/// </summary>
 		public static void SetDefault()
 		{
 			//Database Inf for standalone
 			Workspace.Current.Connection.ServerName = "(local)";
 			Workspace.Current.Connection.DatabaseName = "IxdaTo";
-			Workspace.Current.Connection.UserName = "sa";
-			Workspace.Current.Connection.Password = "<password>";
+			Workspace.Current.Connection.UserName = ConfigurationManager.AppSettings["StandaloneUserName"];
+			Workspace.Current.Connection.Password = ConfigurationManager.AppSettings["StandalonePassword"];
 			
 			Workspace.Current.ID = 1;
 			User.Current.ID = 1;
