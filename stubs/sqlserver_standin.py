@@ -169,7 +169,7 @@ def result_set(names, rows):
 # ---------------------------------------------------------------- SQL
 def to_sqlite(sql):
     """Maps the T-SQL forms the callers and the schema use that SQLite lacks."""
-    sql = re.sub(r"(?<![;\s])(\s+)SELECT\s+@@IDENTITY", r";\1SELECT @@IDENTITY", sql, flags=re.I)
+    sql = re.sub(r"(?<![;\s])(\s+)SELECT\s+(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", r";\1SELECT \2", sql, flags=re.I)
     sql = re.sub(r"@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", sql, flags=re.I)
     # AUTOINCREMENT: like SQL Server, SQLite then never hands out an identity value twice.
     return re.sub(r"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT",

@@ -57,9 +57,21 @@ namespace MelraLin.Tests
 				Assert.True(DBExplorer.isExistRecord("GroupID", "1", Groups, Conn));
 				Assert.False(DBExplorer.isExistRecord("GroupID", "9", Groups, Conn));
 				Assert.Equal("True", DBExplorer.getField("admin", "isadmin", Conn));
+				Assert.Equal("", DBExplorer.getField("nobody", "isadmin", Conn));
 
 				DBExplorer.makeHistory("ItemID", "2", Items, History, Conn);
 				Assert.Equal("b", DBExplorer.getAnyField("ItemID", "2", History, "Title", Conn));
+			}
+		}
+
+		[Fact]
+		public void DatabaseErrorsReachTheCaller()
+		{
+			using (SqlConnection Conn = SiteHost.OpenDatabase())
+			{
+				Assert.Throws<SqlException>(() => DBExplorer.db_Execute(Conn, "SELECT Missing FROM " + Groups));
+				Assert.Throws<SqlException>(() => DBExplorer.isExistRecord("Missing", "1", Groups, Conn));
+				Assert.Throws<SqlException>(() => DBExplorer.makeHistory("GroupID", "1", Groups, History, Conn));
 			}
 		}
 

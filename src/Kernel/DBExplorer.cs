@@ -58,6 +58,7 @@ namespace MelraLin.Kernel
 			catch(Exception e)
 			{
 				System.Console.WriteLine(e.StackTrace);
+				throw;
 			}
 			return dsProjects;
 		}
@@ -78,6 +79,7 @@ namespace MelraLin.Kernel
 			catch(Exception e)
 			{
 				System.Console.WriteLine(e.StackTrace);
+				throw;
 			}
 			return dsProjects;
 		}
@@ -130,7 +132,7 @@ namespace MelraLin.Kernel
 		{
 			SqlCommand	command =new SqlCommand();
 						command.Connection = conn;
-						command.CommandText = sql + " SELECT @@IDENTITY ";
+						command.CommandText = sql + " SELECT SCOPE_IDENTITY() ";
 			object	objID = command.ExecuteScalar();
 			
 			if (objID == null) return 0;
@@ -150,7 +152,7 @@ namespace MelraLin.Kernel
 
 			try
 			{
-				lastID = int.Parse(ds.Tables[0].Rows[0].ItemArray.GetValue(0).ToString());
+				lastID = int.Parse(ds.Tables[0].Rows[0][idName].ToString());
 			}
 			catch (Exception e)
 			{
@@ -203,6 +205,7 @@ namespace MelraLin.Kernel
 			}
 			catch	
 			{
+				throw;
 			}
 
 			ArrayList	columns  = new ArrayList();
@@ -230,6 +233,7 @@ namespace MelraLin.Kernel
 			catch(Exception e)
 			{
 				System.Console.WriteLine(e.StackTrace);
+				throw;
 			}
 
 			ArrayList	columns  = new ArrayList();
@@ -285,6 +289,7 @@ namespace MelraLin.Kernel
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		///////////////////////////////////////////////////////////////////////
@@ -315,6 +320,7 @@ namespace MelraLin.Kernel
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		///////////////////////////////////////////////////////////////////////
@@ -348,6 +354,7 @@ namespace MelraLin.Kernel
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		
@@ -361,6 +368,7 @@ namespace MelraLin.Kernel
 			SqlCommand	cmd = new SqlCommand(sqlStr, Conn);
 			cmd.Parameters.AddWithValue("@login", login ?? "");
 			DataSet		currentChoice = db_ExecuteCommand(cmd);
+			if (currentChoice.Tables[0].Rows.Count == 0) return "";
 			string		isadmin= "" + currentChoice.Tables[0].Rows [0].ItemArray.GetValue(0);
 
 			if ("" + isadmin == null) return "";
@@ -405,9 +413,9 @@ namespace MelraLin.Kernel
 				cmd.Parameters.AddWithValue("@idValue", idValue ?? "");
 				retVal = (int)cmd.ExecuteScalar();
 			}
-			catch (Exception e) 
+			catch (Exception) 
 			{
-				HttpContext.Current.Response.Write(e.Message +" HHHHHHHHHHHHHHHHH<br>");
+				throw;
 			}
 			return retVal > 0;
 		}
