@@ -287,41 +287,46 @@ namespace MelraLin.Kernel
 			string						procedureName		=	"sp_AddAnObject";
 			SqlConnection				sqlConnection		=	new SqlConnection(Workspace.Current.Connection.String);
 			sqlConnection.Open();
-			SqlCommand					sqlCommand			=	new SqlCommand(procedureName, sqlConnection);
-			sqlCommand.CommandType							=	CommandType.StoredProcedure;
-
-			sqlCommand.Parameters.Add("@oObjectValue", SqlDbType.VarChar, 200).Value				=	newWebPart.ID;
-			sqlCommand.Parameters.Add("@oName", SqlDbType.VarChar, 200).Value						=	newWebPart.Name;
-			sqlCommand.Parameters.Add("@oDescription", SqlDbType.VarChar, 200).Value				=	newWebPart.Description;
-			sqlCommand.Parameters.Add("@oObjectTypeID", SqlDbType.VarChar, 200).Value				=	2;/*Code for WP*/
-			sqlCommand.Parameters.Add("@oWorkspaceID", SqlDbType.Int).Value							=	Workspace.Current.ID;
-			sqlCommand.Parameters.Add("@oIsCorporative", SqlDbType.Bit).Value						=	false;
-			sqlCommand.Parameters.Add("@oIsStandalone", SqlDbType.Bit).Value						=	0;
-			sqlCommand.Parameters.Add("@oVisualType", SqlDbType.Int).Value							=	1;
-			
-			sqlCommand.Parameters.Add("@oZone", SqlDbType.Int).Value								=	newWebPart.Zone;
-			sqlCommand.Parameters.Add("@oOrder", SqlDbType.Int).Value								=	newWebPart.Order;
-
-			sqlCommand.Parameters.Add("@oTitle", SqlDbType.VarChar, 200).Value						=	newWebPart.Title;
-			sqlCommand.Parameters.Add("@oURL", SqlDbType.VarChar, 200).Value						=	"";
-			sqlCommand.Parameters.Add("@oStyleSheet", SqlDbType.VarChar, 200).Value					=	newWebPart.StyleSettings;			
-			
-			sqlCommand.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value							=	!newWebPart.Visible;
-
-			int dashID		=	0;
-			// Dashboard was set above, so this branch always runs; OID must parse as an integer or
-			// int.Parse throws after the in-memory add.
-			if(newWebPart.Dashboard != null)
+			try
 			{
-				dashID			=	int.Parse(newWebPart.Dashboard.OID);
+				SqlCommand					sqlCommand			=	new SqlCommand(procedureName, sqlConnection);
+				sqlCommand.CommandType							=	CommandType.StoredProcedure;
+
+				sqlCommand.Parameters.Add("@oObjectValue", SqlDbType.VarChar, 200).Value				=	newWebPart.ID;
+				sqlCommand.Parameters.Add("@oName", SqlDbType.VarChar, 200).Value						=	newWebPart.Name;
+				sqlCommand.Parameters.Add("@oDescription", SqlDbType.VarChar, 200).Value				=	newWebPart.Description;
+				sqlCommand.Parameters.Add("@oObjectTypeID", SqlDbType.VarChar, 200).Value				=	2;/*Code for WP*/
+				sqlCommand.Parameters.Add("@oWorkspaceID", SqlDbType.Int).Value							=	Workspace.Current.ID;
+				sqlCommand.Parameters.Add("@oIsCorporative", SqlDbType.Bit).Value						=	false;
+				sqlCommand.Parameters.Add("@oIsStandalone", SqlDbType.Bit).Value						=	0;
+				sqlCommand.Parameters.Add("@oVisualType", SqlDbType.Int).Value							=	1;
+			
+				sqlCommand.Parameters.Add("@oZone", SqlDbType.Int).Value								=	newWebPart.Zone;
+				sqlCommand.Parameters.Add("@oOrder", SqlDbType.Int).Value								=	newWebPart.Order;
+
+				sqlCommand.Parameters.Add("@oTitle", SqlDbType.VarChar, 200).Value						=	newWebPart.Title;
+				sqlCommand.Parameters.Add("@oURL", SqlDbType.VarChar, 200).Value						=	"";
+				sqlCommand.Parameters.Add("@oStyleSheet", SqlDbType.VarChar, 200).Value					=	newWebPart.StyleSettings;			
+			
+				sqlCommand.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value							=	!newWebPart.Visible;
+
+				int dashID		=	0;
+				// Dashboard was set above, so this branch always runs; OID must parse as an integer or
+				// int.Parse throws after the in-memory add.
+				if(newWebPart.Dashboard != null)
+				{
+					dashID			=	int.Parse(newWebPart.Dashboard.OID);
+				}
+				sqlCommand.Parameters.Add("@oParentID", SqlDbType.VarChar, 200).Value					=	dashID;
+
+				sqlCommand.Parameters.Add("@oPath", SqlDbType.VarChar, 200).Value						=	newWebPart.Path;
+
+				newWebPart.OID				=	Convert.ToString(sqlCommand.ExecuteScalar());
 			}
-			sqlCommand.Parameters.Add("@oParentID", SqlDbType.VarChar, 200).Value					=	dashID;
-
-			sqlCommand.Parameters.Add("@oPath", SqlDbType.VarChar, 200).Value						=	newWebPart.Path;
-
-			newWebPart.OID				=	Convert.ToString(sqlCommand.ExecuteScalar());
-
-			sqlConnection.Close();
+			finally
+			{
+				sqlConnection.Close();
+			}
 		}
 		/// <summary>
 		/// Same flow as adding a web part, with object type 1, a 3-character generated suffix and
@@ -339,40 +344,45 @@ namespace MelraLin.Kernel
 			string						procedureName		=	"sp_AddAnObject";
 			SqlConnection				sqlConnection		=	new SqlConnection(Workspace.Current.Connection.String);
 			sqlConnection.Open();
-			SqlCommand					sqlCommand			=	new SqlCommand(procedureName, sqlConnection);
-			sqlCommand.CommandType							=	CommandType.StoredProcedure;
-
-			sqlCommand.Parameters.Add("@oObjectValue", SqlDbType.VarChar, 200).Value					=	newDashboard.ID;
-			sqlCommand.Parameters.Add("@oName", SqlDbType.VarChar, 200).Value							=	newDashboard.Name;
-			sqlCommand.Parameters.Add("@oDescription", SqlDbType.VarChar, 200).Value					=	newDashboard.Description;
-			sqlCommand.Parameters.Add("@oObjectTypeID", SqlDbType.VarChar, 200).Value					=	1;/*Code for DB*/
-			sqlCommand.Parameters.Add("@oWorkspaceID", SqlDbType.Int).Value								=	Workspace.Current.ID;
-			sqlCommand.Parameters.Add("@oIsCorporative", SqlDbType.Bit).Value							=	newDashboard.IsCorporative;
-			sqlCommand.Parameters.Add("@oIsStandalone", SqlDbType.Bit).Value							=	newDashboard.IsStandalone;
-			sqlCommand.Parameters.Add("@oVisualType", SqlDbType.Int).Value								=	1;
-			
-			sqlCommand.Parameters.Add("@oZone", SqlDbType.Int).Value									=	0;
-			sqlCommand.Parameters.Add("@oOrder", SqlDbType.Int).Value									=	0;
-
-			sqlCommand.Parameters.Add("@oTitle", SqlDbType.VarChar, 200).Value							=	newDashboard.Title;
-			sqlCommand.Parameters.Add("@oURL", SqlDbType.VarChar, 200).Value							=	newDashboard.URL;
-			sqlCommand.Parameters.Add("@oStyleSheet", SqlDbType.VarChar, 200).Value						=	"";			
-			
-			sqlCommand.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value								=	false;
-
-			int dashID		=	0;
-			if(newDashboard.Parent != null)
+			try
 			{
-				// Parent was just set to this, so the parent's OID must be an integer string.
-				dashID			=	int.Parse(newDashboard.Parent.OID);
+				SqlCommand					sqlCommand			=	new SqlCommand(procedureName, sqlConnection);
+				sqlCommand.CommandType							=	CommandType.StoredProcedure;
+
+				sqlCommand.Parameters.Add("@oObjectValue", SqlDbType.VarChar, 200).Value					=	newDashboard.ID;
+				sqlCommand.Parameters.Add("@oName", SqlDbType.VarChar, 200).Value							=	newDashboard.Name;
+				sqlCommand.Parameters.Add("@oDescription", SqlDbType.VarChar, 200).Value					=	newDashboard.Description;
+				sqlCommand.Parameters.Add("@oObjectTypeID", SqlDbType.VarChar, 200).Value					=	1;/*Code for DB*/
+				sqlCommand.Parameters.Add("@oWorkspaceID", SqlDbType.Int).Value								=	Workspace.Current.ID;
+				sqlCommand.Parameters.Add("@oIsCorporative", SqlDbType.Bit).Value							=	newDashboard.IsCorporative;
+				sqlCommand.Parameters.Add("@oIsStandalone", SqlDbType.Bit).Value							=	newDashboard.IsStandalone;
+				sqlCommand.Parameters.Add("@oVisualType", SqlDbType.Int).Value								=	1;
+			
+				sqlCommand.Parameters.Add("@oZone", SqlDbType.Int).Value									=	0;
+				sqlCommand.Parameters.Add("@oOrder", SqlDbType.Int).Value									=	0;
+
+				sqlCommand.Parameters.Add("@oTitle", SqlDbType.VarChar, 200).Value							=	newDashboard.Title;
+				sqlCommand.Parameters.Add("@oURL", SqlDbType.VarChar, 200).Value							=	newDashboard.URL;
+				sqlCommand.Parameters.Add("@oStyleSheet", SqlDbType.VarChar, 200).Value						=	"";			
+			
+				sqlCommand.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value								=	false;
+
+				int dashID		=	0;
+				if(newDashboard.Parent != null)
+				{
+					// Parent was just set to this, so the parent's OID must be an integer string.
+					dashID			=	int.Parse(newDashboard.Parent.OID);
+				}
+				sqlCommand.Parameters.Add("@oParentID", SqlDbType.VarChar, 200).Value						=	dashID;
+
+				sqlCommand.Parameters.Add("@oPath", SqlDbType.VarChar, 200).Value							=	"";
+
+				newDashboard.OID			=	Convert.ToString(sqlCommand.ExecuteScalar());
 			}
-			sqlCommand.Parameters.Add("@oParentID", SqlDbType.VarChar, 200).Value						=	dashID;
-
-			sqlCommand.Parameters.Add("@oPath", SqlDbType.VarChar, 200).Value							=	"";
-
-			newDashboard.OID			=	Convert.ToString(sqlCommand.ExecuteScalar());
-
-			sqlConnection.Close();
+			finally
+			{
+				sqlConnection.Close();
+			}
 		}
 
 		/// <summary>
@@ -403,20 +413,26 @@ namespace MelraLin.Kernel
             string procedureName = "sp_DeleteAnObject";
             SqlConnection sqlConnection = new SqlConnection(Workspace.Current.Connection.String);
             sqlConnection.Open();
-            SqlCommand sqlCommand = new SqlCommand(procedureName, sqlConnection);
-            sqlCommand.CommandType = CommandType.StoredProcedure;
+            try
+            {
+                SqlCommand sqlCommand = new SqlCommand(procedureName, sqlConnection);
+                sqlCommand.CommandType = CommandType.StoredProcedure;
 
-            sqlCommand.Parameters.Add("@oWorkspaceID", SqlDbType.Int).Value = Workspace.Current.ID;
-            sqlCommand.Parameters.Add("@oObjectValue", SqlDbType.VarChar, 200).Value = item.ID;
+                sqlCommand.Parameters.Add("@oWorkspaceID", SqlDbType.Int).Value = Workspace.Current.ID;
+                sqlCommand.Parameters.Add("@oObjectValue", SqlDbType.VarChar, 200).Value = item.ID;
 
-            sqlCommand.ExecuteNonQuery();
-
-            sqlConnection.Close();
+                sqlCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
         }
 
         /// <summary>
-        /// Order matters: the part is added to the target and re-pointed before Delete removes it
-        /// from the source, so it is never in neither list. Zone lists are not touched.
+        /// Order matters: the part is added to the target and re-pointed before it is removed
+        /// from the source, so it is never in neither list. Its database record stays. Zone lists
+        /// are not touched.
         /// </summary>
         public static void Move(Dashboard srcDashbaord, Dashboard trgDashboard, WebPart WebPart)
 		{

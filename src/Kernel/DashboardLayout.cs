@@ -91,8 +91,8 @@ namespace MelraLin.Kernel
 		}
 		
 		/// <summary>
-		/// The permission loader is opened and closed around the draw; an Open failure is only
-		/// traced, and the load goes on.
+		/// The permission loader is opened and closed around the draw, also when the draw throws;
+		/// an Open failure is only traced, and the load goes on.
 		/// </summary>
 		public bool LoadDashboardContainer()
 		{
@@ -106,14 +106,19 @@ namespace MelraLin.Kernel
 				Trace.Warn("[Kernel]", "PermissionLoader: " + ex.Message);
 			}
 			
-			LayoutLoader.Current.LayoutContainer.Mode	=	LayoutMode.Default;
-			// The table is added to the page's placeholder before any part is drawn, so
-			// FindControl on cell IDs can find the cells.
-			_DashboardContainer							=	_CurrentLayout.GetHtmlTable();
-			_Loader.phDashboard.Controls.Add(_DashboardContainer);
-			isLoaded									=	LoadDashboard();
-
-			_PermissionLoader.Close();
+			try
+			{
+				LayoutLoader.Current.LayoutContainer.Mode	=	LayoutMode.Default;
+				// The table is added to the page's placeholder before any part is drawn, so
+				// FindControl on cell IDs can find the cells.
+				_DashboardContainer							=	_CurrentLayout.GetHtmlTable();
+				_Loader.phDashboard.Controls.Add(_DashboardContainer);
+				isLoaded									=	LoadDashboard();
+			}
+			finally
+			{
+				_PermissionLoader.Close();
+			}
 
 			return isLoaded;
 		}

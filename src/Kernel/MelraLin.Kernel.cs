@@ -785,27 +785,33 @@ namespace MelraLin.Kernel
 			string strSQL = "sp_AddAnObject";
 			SqlConnection cn = new SqlConnection(Workspace.Current.Connection.String);
 			cn.Open();
-			SqlCommand cmd = new SqlCommand(strSQL, cn);
-			cmd.CommandType = CommandType.StoredProcedure;						
-			cmd.Parameters.Add("@oObjectValue", SqlDbType.NVarChar, 200).Value = newDashboard.ID;
-			cmd.Parameters.Add("@oName", SqlDbType.NVarChar, 200).Value = newDashboard.Name;
-			cmd.Parameters.Add("@oDescription", SqlDbType.NVarChar, 200).Value = newDashboard.Description;
-			cmd.Parameters.Add("@oObjectTypeID", SqlDbType.NVarChar, 200).Value = 1; // 1 stands for dashboard type.
-			cmd.Parameters.Add("@oWorkspaceID", SqlDbType.Int, 4).Value = Workspace.Current.ID; 
-			cmd.Parameters.Add("@oIsCorporative", SqlDbType.Bit).Value = newDashboard.IsCorporative;
-			cmd.Parameters.Add("@oIsStandalone", SqlDbType.Bit).Value = newDashboard.IsStandalone;
-			cmd.Parameters.Add("@oVisualType", SqlDbType.Int, 4).Value = 1; 
-			cmd.Parameters.Add("@oZone", SqlDbType.Int, 4).Value = 0; 
-			cmd.Parameters.Add("@oOrder", SqlDbType.Int, 4).Value = 0; 
-			cmd.Parameters.Add("@oTitle", SqlDbType.NVarChar, 200).Value = newDashboard.Title; 
-			cmd.Parameters.Add("@oURL", SqlDbType.NVarChar, 200).Value = newDashboard.URL; 
-			cmd.Parameters.Add("@oStyleSheet", SqlDbType.NVarChar, 200).Value = ""; 
-			cmd.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value = false; 
-			int parentID = 0; if(newDashboard.Parent != null) parentID = int.Parse(newDashboard.Parent.OID);
-			cmd.Parameters.Add("@oParentID", SqlDbType.NVarChar, 200).Value = parentID; 
-			cmd.Parameters.Add("@oPath", SqlDbType.NVarChar, 200).Value = ""; 
-			newDashboard.OID = Convert.ToString(cmd.ExecuteScalar());
-			cn.Close();
+			try
+			{
+				SqlCommand cmd = new SqlCommand(strSQL, cn);
+				cmd.CommandType = CommandType.StoredProcedure;						
+				cmd.Parameters.Add("@oObjectValue", SqlDbType.NVarChar, 200).Value = newDashboard.ID;
+				cmd.Parameters.Add("@oName", SqlDbType.NVarChar, 200).Value = newDashboard.Name;
+				cmd.Parameters.Add("@oDescription", SqlDbType.NVarChar, 200).Value = newDashboard.Description;
+				cmd.Parameters.Add("@oObjectTypeID", SqlDbType.NVarChar, 200).Value = 1; // 1 stands for dashboard type.
+				cmd.Parameters.Add("@oWorkspaceID", SqlDbType.Int, 4).Value = Workspace.Current.ID; 
+				cmd.Parameters.Add("@oIsCorporative", SqlDbType.Bit).Value = newDashboard.IsCorporative;
+				cmd.Parameters.Add("@oIsStandalone", SqlDbType.Bit).Value = newDashboard.IsStandalone;
+				cmd.Parameters.Add("@oVisualType", SqlDbType.Int, 4).Value = 1; 
+				cmd.Parameters.Add("@oZone", SqlDbType.Int, 4).Value = 0; 
+				cmd.Parameters.Add("@oOrder", SqlDbType.Int, 4).Value = 0; 
+				cmd.Parameters.Add("@oTitle", SqlDbType.NVarChar, 200).Value = newDashboard.Title; 
+				cmd.Parameters.Add("@oURL", SqlDbType.NVarChar, 200).Value = newDashboard.URL; 
+				cmd.Parameters.Add("@oStyleSheet", SqlDbType.NVarChar, 200).Value = ""; 
+				cmd.Parameters.Add("@oIsHidden", SqlDbType.Bit).Value = false; 
+				int parentID = 0; if(newDashboard.Parent != null) parentID = int.Parse(newDashboard.Parent.OID);
+				cmd.Parameters.Add("@oParentID", SqlDbType.NVarChar, 200).Value = parentID; 
+				cmd.Parameters.Add("@oPath", SqlDbType.NVarChar, 200).Value = ""; 
+				newDashboard.OID = Convert.ToString(cmd.ExecuteScalar());
+			}
+			finally
+			{
+				cn.Close();
+			}
 		}
 
 		/// <summary>
@@ -820,12 +826,18 @@ namespace MelraLin.Kernel
 			string strSQL = "sp_DeleteAnObject";
 			SqlConnection cn = new SqlConnection(Workspace.Current.Connection.String);
 			cn.Open();
-			SqlCommand cmd = new SqlCommand(strSQL, cn);
-			cmd.CommandType = CommandType.StoredProcedure;						
-			cmd.Parameters.Add("@oWorkspaceID", SqlDbType.Int, 4).Value = Workspace.Current.ID; 
-			cmd.Parameters.Add("@oObjectValue", SqlDbType.NVarChar, 200).Value = oldDashboard.ID;
-			cmd.ExecuteNonQuery();
-			cn.Close();
+			try
+			{
+				SqlCommand cmd = new SqlCommand(strSQL, cn);
+				cmd.CommandType = CommandType.StoredProcedure;						
+				cmd.Parameters.Add("@oWorkspaceID", SqlDbType.Int, 4).Value = Workspace.Current.ID; 
+				cmd.Parameters.Add("@oObjectValue", SqlDbType.NVarChar, 200).Value = oldDashboard.ID;
+				cmd.ExecuteNonQuery();
+			}
+			finally
+			{
+				cn.Close();
+			}
 
 			_Dashboards.Remove(oldDashboard);
 		}
