@@ -90,6 +90,7 @@ namespace MelraLin.Tests
 			WebPart Part = Saved.FindWebPartByID(PartID);
 			Assert.Equal("dash_Home", Part.Dashboard.ID);
 			Assert.Equal(IDs[6], Part.OID);
+			Assert.Equal(IDs[6], ReadObject(PartID)["ObjectID"]);
 			Assert.True(int.Parse(IDs[7]) > int.Parse(IDs[6]));
 			Assert.Equal(2, Part.Zone);
 			Assert.False(Part.Visible);

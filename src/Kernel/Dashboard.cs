@@ -442,7 +442,7 @@ namespace MelraLin.Kernel
 			}
 			trgDashboard.WebParts.Add(WebPart);
 			WebPart.Dashboard			=	trgDashboard;
-			srcDashbaord.Delete(WebPart);
+			srcDashbaord.WebParts.Remove(WebPart);
 		}
 		
 		//Searching:
