@@ -731,17 +731,21 @@ namespace MelraLin.Kernel
 
 		/// <summary>
 		/// Stores both flags on the instance before serialising because GetXmlNode reads them from
-		/// there; they stay set for later calls on the same cached portal.
+		/// there; they stay set for later calls on the same cached portal. The portal is locked
+		/// meanwhile, so a concurrent call with other flags waits.
 		/// </summary>
 		public XmlDocument GetXmlDocument(bool IsAddDefaultTitle, bool IsAddSpecified)
 		{
-			this._IsAddDefaultTitle = IsAddDefaultTitle;
-			this._IsAddHidden = IsAddSpecified;
-			
-			XmlDocument xdDocument = new XmlDocument();
-			XmlNode xnPortal = this.GetXmlNode(xdDocument);			
-			xdDocument.AppendChild(xnPortal);
-			return xdDocument;
+			lock (this)
+			{
+				this._IsAddDefaultTitle = IsAddDefaultTitle;
+				this._IsAddHidden = IsAddSpecified;
+				
+				XmlDocument xdDocument = new XmlDocument();
+				XmlNode xnPortal = this.GetXmlNode(xdDocument);			
+				xdDocument.AppendChild(xnPortal);
+				return xdDocument;
+			}
 		}
 
 		public XmlDocument GetXmlDocument()
@@ -1244,9 +1248,11 @@ namespace MelraLin.Kernel
 			get
 			{ 
 				// Rebuilt from the current workspace name on every read, so the cached field never
-				// goes stale; for workspace "Sales" this yields "/Sales/".
-				_WorkspaceRoot= "/" + CUtil.GetWorkspaceName() + "/";
-				return _WorkspaceRoot; 
+				// goes stale; for workspace "Sales" this yields "/Sales/". The value returned is this
+				// read's own, whatever another request writes to the field meanwhile.
+				string strWorkspaceRoot = "/" + CUtil.GetWorkspaceName() + "/";
+				_WorkspaceRoot= strWorkspaceRoot;
+				return strWorkspaceRoot; 
 			}
 		}
         #endregion
