@@ -44,6 +44,8 @@ namespace MelraLin.Kernel
         protected bool _IsLoaded = false;
         internal bool IsExpandMode;
         private Portal Portal;
+        // Serializes the writes to the shared error log.
+        private static readonly object ErrorLogLock = new object();
 
         #region "Properties"
         
@@ -345,11 +347,15 @@ namespace MelraLin.Kernel
             strWarning = string.Format(strFc, sender.ToString(), e.ToString(), e.GetType().ToString(), ex.ToString());
             // Pipe Trace to webpartcontainer
             _WebPartControl.ErrorMessage += strWarning + "<br/>"; ;
-            // The error log is appended to a file in the current request folder; a write failure
-            // here escapes the handler before ClearError runs.
-            using (StreamWriter s = new StreamWriter(Server.MapPath("errros.txt"), true))
+            // The error log is appended to a file in App_Data, which the site does not serve; the
+            // lock keeps concurrent requests from opening it at once. Another write failure here
+            // escapes the handler before ClearError runs.
+            lock (ErrorLogLock)
             {
-                s.WriteLine(ex.ToString());
+                using (StreamWriter s = new StreamWriter(Server.MapPath("~/App_Data/errros.txt"), true))
+                {
+                    s.WriteLine(ex.ToString());
+                }
             }
             Server.ClearError();
             Trace.Warn("[WebPartContainer]", strWarning);
