@@ -53,7 +53,7 @@ namespace MelraLin.Tests
 			Assert.Equal("a{}", Assert.IsType<CSSBox>(Again.Parameters[4]).DefaultValue);
 
 			xdDocument.LoadXml("<PartStorage><Parameters><Param name='Odd' display='Slider' /></Parameters></PartStorage>");
-			Assert.Throws<NullReferenceException>(() => new PartStorageWrapper(xdDocument.DocumentElement));
+			Assert.Equal("Odd", Assert.IsType<TextBox>(Assert.Single(new PartStorageWrapper(xdDocument.DocumentElement).Parameters)).Name);
 		}
 
 		static string[] LoadTemplates()

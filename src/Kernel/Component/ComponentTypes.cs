@@ -117,9 +117,8 @@ namespace MelraLin.Kernel.Component
 			// Display and DialogUrl are not copied, so the target keeps the Display set by its own
 			// constructor.
 			_Name = pd.Name;
-			// Reads through the Title getter, so an empty title is copied as the name or
-			// placeholder rather than staying empty.
-			_Title = pd.Title;
+			// The field, not the Title getter, so an empty title stays empty.
+			_Title = pd._Title;
 			_Type = pd.Type;
 			_Description = pd.Description;
 			_IsRequired = pd.IsRequired;
@@ -294,9 +293,9 @@ namespace MelraLin.Kernel.Component
 				if (strDisplay == "" && strType == "Boolean")
 					strDisplay = DisplayConst.CheckBox;
 
-				// Returns null for an unknown or empty display, so the next call throws
-				// NullReferenceException for such a param.
+				// Any other param with an unknown or empty display is shown as a text box.
 				ParamDescription pd = this.GetTypedParameter(strDisplay);
+				if (pd == null) pd = new TextBox();
 				pd.LoadFromXmlNode(xnParam);
 		
 				_Parameters.Add(pd);
