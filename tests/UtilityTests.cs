@@ -55,6 +55,8 @@ namespace MelraLin.Tests
 				xnParam.InnerText = "2.5";
 				CUtil.SetNodeAttribute(xnParam, "type", "float");
 				Assert.Equal(2.5f, new Parameter(xnParam).Value);
+				Assert.Equal(0.25, new Parameter(new Parameter("Share", 0.25).GetXmlNode(xdDocument)).Value);
+				Assert.Equal(2.5f, new Parameter(new Parameter("Ratio", 2.5f).GetXmlNode(xdDocument)).Value);
 			}
 			finally
 			{
@@ -68,6 +70,7 @@ namespace MelraLin.Tests
 			UserAgent Agent = new UserAgent("Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; SV1)");
 			Assert.Equal("MSIE 6.0", Agent.Browser);
 			Assert.Equal("Windows NT 5.1", Agent.OS);
+			Assert.Equal("Windows 98", new UserAgent("Mozilla/4.0 (compatible; MSIE 5.5; Windows 98)").OS);
 			Assert.Null(new UserAgent("Mozilla/5.0 (X11; Linux x86_64)").Browser);
 			Assert.Throws<ArgumentOutOfRangeException>(() => new UserAgent("Mozilla/4.0 compatible"));
 		}

@@ -46,6 +46,12 @@ namespace MelraLin.Kernel {
 					case "DateTime":
 						ptResult = ParameterType.DateTime;
 						break;
+					case "Single":
+						ptResult = ParameterType.Single;
+						break;
+					case "Double":
+						ptResult = ParameterType.Double;
+						break;
 					default : ptResult = ParameterType.String; break;
 				}
 				return ptResult;
@@ -93,7 +99,7 @@ namespace MelraLin.Kernel {
 					}
 				case "bool" : case "Boolean" :
 					return ((Value == "1") || (Value.ToLower() == "true"));
-				case "float":
+				case "float": case "Single":
 					try {
 						return float.Parse(Value, NumberFormatInfo.InvariantInfo);
 					} catch {

@@ -8,5 +8,5 @@ namespace MelraLin.Kernel
 	/// <summary>
 	/// Value types a parameter can hold.
 	/// </summary>
-	public enum ParameterType { String, Int32, Boolean, DateTime }
+	public enum ParameterType { String, Int32, Boolean, DateTime, Single, Double }
 }

@@ -51,10 +51,10 @@ namespace MelraLin.Utils
 		{
 			if (_UserAgentStr.StartsWith("Mozilla/4.0"))
 			{
-				// Throws if there is no "(". The text from "(" on is split at each ";", so the
-				// token after the first semicolon becomes the Browser.
+				// Throws if there is no "(". The text from "(" on is split at each ";" and at the
+				// closing ")", so the token after the first semicolon becomes the Browser.
 				string info = _UserAgentStr.Substring(_UserAgentStr.IndexOf("("));
-				Regex r = new	Regex(@"(?<1>.*?);");
+				Regex r = new	Regex(@"(?<1>.*?)[;)]");
 				MatchCollection mcol = r.Matches(info);
 
 				ArrayList ts = new ArrayList();
@@ -65,8 +65,7 @@ namespace MelraLin.Utils
 					ts.Add(v);
 				}
 
-				// Needs at least three segments ending in ";". The final segment, which ends with
-				// ")", is never matched.
+				// Needs at least three segments.
 				if (ts.Count >= 3)
 				{
 					Browser = ts[1].ToString().Trim();
