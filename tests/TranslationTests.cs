@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Web;
 using System.Xml;
 using MelraLin.Kernel;
 using Xunit;
@@ -29,11 +30,15 @@ namespace MelraLin.Tests
 				Global.Translate("Added_Key"),
 				new Translation("").Translate("Any", "default"),
 			};
+			// A request in another culture leaves the instance this one holds in German.
+			Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+			Translation.Globale.Translate("You_are_here", "?");
+			string Held = Global.Translate("You_are_here", "?");
 			German.Identifier = -5;
 			Translation.SetCulture(German);
 			string Invariant = Thread.CurrentThread.CurrentUICulture.Name;
 			Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = Original;
-			return new[] { string.Join("|", Result), Invariant };
+			return new[] { string.Join("|", Result), Invariant, Held };
 		}
 
 		[Fact]
@@ -44,10 +49,29 @@ namespace MelraLin.Tests
 
 			Assert.Equal("de-DE|Sie sind hier:|First Page|Added text|Added text|default", Result[0]);
 			Assert.Equal("", Result[1]);
+			Assert.Equal("Sie sind hier:", Result[2]);
 			XmlDocument File = new XmlDocument();
 			File.Load(Path.Combine(Host.SiteDir, "Translations", "GlobalTranslations.xml"));
 			Assert.Equal("Added text", File.SelectSingleNode("/Items/Item[@name='Added_Key']/en").InnerText);
 			Assert.False(System.IO.File.Exists(Path.Combine(Host.SiteDir, "Translations", ".xml")));
+		}
+
+		static string[] BrokenFile()
+		{
+			string FilePath = HttpContext.Current.Server.MapPath(Settings.WorkspaceRoot + Settings.TranslationsPath + Settings.GlobalTranslationsFileName + ".xml");
+			string Whole = File.ReadAllText(FilePath);
+			File.WriteAllText(FilePath, Whole.Substring(0, Whole.Length / 2));
+			Translation Global = new Translation(Settings.GlobalTranslationsFileName, "en");
+			string During = Global.Translate("You_are_here", "?") + "|" + Global.Translate("Unknown_Key", "u");
+			string Left = File.ReadAllText(FilePath);
+			File.WriteAllText(FilePath, Whole);
+			return new[] { During, (Left == Whole.Substring(0, Whole.Length / 2)).ToString(), Global.Translate("You_are_here", "?") };
+		}
+
+		[Fact]
+		public void AFileThatFailsToLoadIsNotSavedOverAndIsReadAgain()
+		{
+			Assert.Equal(new[] { "?|u", "True", "You are here:" }, SiteHost.Create().Run(BrokenFile));
 		}
 	}
 }

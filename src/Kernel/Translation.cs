@@ -77,6 +77,8 @@ namespace MelraLin.Kernel
         // <summary>
         // Xml object containg all Keys and Translation text
         protected XmlDocument _xdDocument;
+        // Guards the lookups and the writes of every translation file.
+        protected static readonly object _SyncRoot = new object();
 
         /// <summary>
         /// Xml object containg all Keys and Translation text
@@ -138,9 +140,9 @@ namespace MelraLin.Kernel
         {
             get
             {
-                // The cache key carries the workspace ID, so each workspace holds one shared
-                // instance of the global file.
-                string cacheKey ="MelraLin.Kernel.Translation"+Workspace.Current.ID;
+                // The cache key carries the workspace ID and the culture, so each workspace holds
+                // one shared instance of the global file per culture.
+                string cacheKey ="MelraLin.Kernel.Translation"+Workspace.Current.ID+Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
                 
                 Translation Item = (Translation)System.Web.HttpContext.Current.Cache[cacheKey];
                 if (Item == null)
@@ -152,9 +154,8 @@ namespace MelraLin.Kernel
                     try { Dependency = new CacheDependency(Item.Path); }catch{}
                     HttpContext.Current.Cache.Insert(cacheKey, Item, Dependency);
                 }
-                // The cached instance is shared across requests, so the culture is reset from the
-                // current thread on every access. Concurrent requests with different UI cultures
-                // write the same field.
+                // The cached instance is shared by the requests of its culture only, so this
+                // writes the culture it already has.
                 Item.CulturePrefix = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
                 return Item;
             }
@@ -179,9 +180,9 @@ namespace MelraLin.Kernel
         /// </summary>
         protected void ReadXml()
         {
-            // The flag is set before loading, so a failed load is not retried on later calls. The
-            // document stays null until a translation lookup replaces it with an empty "Items"
-            // root.
+            // The flag is set before loading. A missing file is not read again: the document stays
+            // null until a translation lookup replaces it with an empty "Items" root. A file that
+            // is there but failed to load is read again on the next call.
             _IsRead = true;
             try
             {
@@ -193,9 +194,10 @@ namespace MelraLin.Kernel
             }
             catch(Exception ex)
             {
-                // A null document makes TranslateWithDefaultValue start a fresh "Items" document.
-                // The next unknown key saves that document over the file at this path.
+                // For a missing file, a null document makes TranslateWithDefaultValue start a fresh
+                // "Items" document, which the next unknown key saves at this path.
                 _xdDocument = null;
+                _IsRead = !System.IO.File.Exists(_Path);
                 System.Web.HttpContext.Current.Trace.Warn("[Translation]", ex.Message);
             }
         }
@@ -226,47 +228,56 @@ namespace MelraLin.Kernel
             // An empty name means there is no file, so the default value is returned and nothing
             // is read or written.
             if (_Name == "") return strTranslation;
-            try
+            // One lookup at a time: the document may be shared with other requests, and an
+            // unknown key changes it and writes the file.
+            lock (_SyncRoot)
             {
-                if (!_IsRead) ReadXml();
-                XmlNode xnItems;
-                if (_xdDocument == null)
+                try
                 {
-                    _xdDocument = new XmlDocument();
-                    xnItems = _xdDocument.CreateElement("Items");
-                    _xdDocument.AppendChild(xnItems);
-                }
-                XmlNode xnItem;
-                // The key is placed inside a quoted XPath literal. A key containing an apostrophe
-                // makes the expression invalid, and the catch then returns the default.
-                xnItem = _xdDocument.SelectSingleNode("//Item[@name = '"+ strKey +"']");
+                    if (!_IsRead) ReadXml();
+                    XmlNode xnItems;
+                    if (_xdDocument == null)
+                    {
+                        // A file that failed to load is never saved over.
+                        if (!_IsRead) return strTranslation;
+                        _xdDocument = new XmlDocument();
+                        xnItems = _xdDocument.CreateElement("Items");
+                        _xdDocument.AppendChild(xnItems);
+                    }
+                    XmlNode xnItem;
+                    // The key is placed inside a quoted XPath literal, in double quotes when it
+                    // holds an apostrophe. A key holding both makes the expression invalid, and
+                    // the catch then returns the default.
+                    string strQuote = (strKey.IndexOf("'") == -1) ? "'" : "\"";
+                    xnItem = _xdDocument.SelectSingleNode("//Item[@name = "+ strQuote + strKey + strQuote +"]");
 
-                // if item does not exist then add it with default value  into xml file
-                if (xnItem == null)
+                    // if item does not exist then add it with default value  into xml file
+                    if (xnItem == null)
+                    {
+                        // Unknown keys are added under the default culture with the given default
+                        // value and written to disk at once. Every new key therefore costs a file
+                        // write.
+                        xnItem = _xdDocument.CreateElement("Item");
+                        CUtil.SetNodeAttribute(xnItem, "name", strKey);
+                        CUtil.SetNodeValue(xnItem, _DefaultCulturePrefix .ToLower(), strDefaultValue);
+                        _xdDocument.DocumentElement.AppendChild(xnItem);
+                        Save();
+                    }
+                    else
+                    { // fing the item tag with culture prefix tag
+                        XmlNode xnItemValue = xnItem.SelectSingleNode(_CulturePrefix);
+                        // if there is no tag of this culture in xml file then return default culture preix tag
+                        if (xnItemValue == null) xnItemValue = xnItem.SelectSingleNode(_DefaultCulturePrefix.ToLower());
+                        if (xnItemValue != null) strTranslation = xnItemValue.InnerText;
+                    }
+                    // An empty translation text counts as missing, so the caller's default value is
+                    // used instead.
+                    if (strTranslation == "") strTranslation = strDefaultValue;
+                }
+                catch
                 {
-                    // Unknown keys are added under the default culture with the given default
-                    // value and written to disk at once. Every new key therefore costs a file
-                    // write.
-                    xnItem = _xdDocument.CreateElement("Item");
-                    CUtil.SetNodeAttribute(xnItem, "name", strKey);
-                    CUtil.SetNodeValue(xnItem, _DefaultCulturePrefix .ToLower(), strDefaultValue);
-                    _xdDocument.DocumentElement.AppendChild(xnItem);
-                    Save();
-                }
-                else
-                { // fing the item tag with culture prefix tag
-                    XmlNode xnItemValue = xnItem.SelectSingleNode(_CulturePrefix);
-                    // if there is no tag of this culture in xml file then return default culture preix tag
-                    if (xnItemValue == null) xnItemValue = xnItem.SelectSingleNode(_DefaultCulturePrefix.ToLower());
-                    if (xnItemValue != null) strTranslation = xnItemValue.InnerText;
-                }
-                // An empty translation text counts as missing, so the caller's default value is
-                // used instead.
-                if (strTranslation == "") strTranslation = strDefaultValue;
-            }
-            catch
-            {
                 
+                }
             }
 
             return strTranslation;
