@@ -1,5 +1,7 @@
 using System.Collections;
 using System.Data;
+using System.Globalization;
+using System.Threading;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using MelraLin.Utils;
@@ -24,23 +26,53 @@ namespace MelraLin.Tests
 		}
 
 		[Fact]
-		public void FilterExpressionsFollowTheColumnType()
+		public void FilterExpressionsFollowTheColumnTypeAndJoin()
 		{
 			DataGridFilter Like = Filter(StringMode.Like);
 			Like.AddFilter("ID", "42");
+			Like.AddFilter("ID", "forty", DataGridFilter.Operation.AND);
 			Assert.Equal("[ID] = 42", Like.RowFilter);
-			Like.AddFilter("ID", "forty");
-			Assert.Equal("", Like.RowFilter);
-			Like.AddFilter(1, "O'Brien");
-			Assert.Equal("[Name] LIKE '*O''Brien*'", Like.RowFilter);
+			Like.AddFilter(1, "O'Brien", DataGridFilter.Operation.AND);
 			Like.AddFilter("Price", "2.5");
-			Assert.Equal("[Price] = " + 2.5, Like.RowFilter);
 			Like.AddFilter("Price", "cheap");
-			Assert.Equal("", Like.RowFilter);
+			Assert.Equal("[ID] = 42 AND [Name] LIKE '*O''Brien*' OR [Price] = 2.5", Like.RowFilter);
 
 			DataGridFilter Equals = Filter(StringMode.Equals);
 			Equals.AddFilter("Name", "O'Brien");
 			Assert.Equal("[Name] = 'O''Brien'", Equals.RowFilter);
+
+			CultureInfo Original = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				DataGridFilter German = Filter(StringMode.Like);
+				German.AddFilter("Price", "2,5");
+				Assert.Equal("[Price] = 2.5", German.RowFilter);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = Original;
+			}
+		}
+
+		static string SearchByCaption()
+		{
+			DataTable Table = new DataTable();
+			Table.Columns.Add("ObjectValue", typeof(string)).Caption = "Object";
+			Table.Rows.Add("dash_Home");
+			Table.Rows.Add("wp_News");
+			SearchByControl Search = (SearchByControl)new Page().LoadControl("~/UI/Controls/SearchByControl.ascx");
+			Search.DataView = Table.DefaultView;
+			Search.BindData();
+			((TextBox)Search.FindControl("txtValue")).Text = "News";
+			Search.OnSearch(null, null);
+			return ((DropDownList)Search.FindControl("ddlSearchBy")).SelectedItem.Text + "|" + Search.DataView.Count + "|" + Search.DataView[0][0];
+		}
+
+		[Fact]
+		public void SearchByFiltersTheColumnBehindItsCaption()
+		{
+			Assert.Equal("Object|1|wp_News", SiteHost.Create().Run(SearchByCaption));
 		}
 
 		[Fact]

@@ -58,6 +58,9 @@ namespace MelraLin.Tests
 			Assert.Equal("", Rows(Browser));
 			Assert.Contains("lblError\">No object matches the search.</span>", Browser.Html);
 
+			Browser.PostBack(Search + "ddlSearchBy", "Name", Search + "txtValue", "[", Search + "bSearch", "Search");
+			Assert.Equal("Items 1 - 5 Of 17", PageInfo(Browser));
+
 			Browser.PostBack(Search + "bRefresh", "Refresh");
 			Browser.Click(Navigator + "ibLastPage");
 			Assert.Equal("Items 16 - 17 Of 17", PageInfo(Browser));

@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Data;
+using System.Globalization;
 
 namespace MelraLin.Utils
 {
@@ -61,15 +62,14 @@ namespace MelraLin.Utils
 		}
 		
 		/// <summary>
-		/// Quotes are doubled for the filter syntax. The expression is reset on every call, so only
-		/// the last filter added takes effect.
+		/// Quotes are doubled for the filter syntax. Each call adds its condition to the expression,
+		/// joined by the operation.
 		/// </summary>
 		private void PrivateAddFilter(int Index, object _Value, Operation operation)
 		{
 			string Value = "" + _Value;
             Value = Value.Replace("'", "''");
 			if (dt == null) dt = _dv.Table;
-			strRowFilter = "";
 			DataColumn  c = dt.Columns[Index];
 
 			SetValueForDataColumn(c, Value, operation);
@@ -90,7 +90,6 @@ namespace MelraLin.Utils
 			string Value = "" + _Value;
 			Value = Value.Replace("'", "''");
 			if (dt == null) dt = _dv.Table;
-			strRowFilter = "";
 			DataColumn  c = dt.Columns[Name];
 
 			SetValueForDataColumn(c, Value, operation);
@@ -141,8 +140,9 @@ namespace MelraLin.Utils
 				{
 					case StringMode.Like:
 						AppendOperation(operation);
-						// Like mode matches the value anywhere within the column text.
-						this.strRowFilter = this.strRowFilter + "[" + Column.ColumnName + "] LIKE '*" + Value + "*'";
+						// Like mode matches the value anywhere within the column text; wildcards in
+						// the value are taken literally.
+						this.strRowFilter = this.strRowFilter + "[" + Column.ColumnName + "] LIKE '*" + Value.Replace("*", "[*]").Replace("%", "[%]") + "*'";
 						break;
 					case StringMode.Equals:
 						AppendOperation(operation);
@@ -157,7 +157,7 @@ namespace MelraLin.Utils
 				{
 					dValue = double.Parse(Value);
 					AppendOperation(operation);
-					this.strRowFilter = this.strRowFilter + "[" + Column.ColumnName + "] = " + double.Parse(Value);
+					this.strRowFilter = this.strRowFilter + "[" + Column.ColumnName + "] = " + dValue.ToString(CultureInfo.InvariantCulture);
 				}
 				catch{}
 			}

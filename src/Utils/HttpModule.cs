@@ -27,8 +27,8 @@ namespace MelraLin.Utils
 			if (PatternPosition != -1)
 			{
 				// Example: in an application at /app, the path "/x/~/a.aspx" becomes
-				// "/app/a.aspx".
-				Path = (app.Request.ApplicationPath + "/") + Path.Substring(PatternPosition+appPattern.Length);
+				// "/app/a.aspx"; at the site root it becomes "/a.aspx".
+				Path = VirtualPathUtility.AppendTrailingSlash(app.Request.ApplicationPath) + Path.Substring(PatternPosition+appPattern.Length);
 				app.RewritePath(Path);
 			}
 		}

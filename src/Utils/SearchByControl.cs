@@ -136,13 +136,13 @@ namespace MelraLin.Utils
 				if ( ExcludedIndexes.Contains( colIndex ) )
 					continue;
 
-				// Columns excluded by index or by name are left out. The list holds captions,
-				// which can differ from column names.
+				// Columns excluded by index or by name are left out. The list shows captions,
+				// which can differ from column names, and its values are the column names.
 				if ( ExcludedNames.Contains( dt.Columns[colIndex].ColumnName ) )
 					continue;
 
 				// Get Column Caption
-				lst.Add( dt.Columns[colIndex].Caption );
+				lst.Add( new ListItem( dt.Columns[colIndex].Caption, dt.Columns[colIndex].ColumnName ) );
 			}
 
 			// Reapplies the filter saved on an earlier postback so the view stays filtered.
@@ -154,6 +154,8 @@ namespace MelraLin.Utils
 				DataView = dgFilter.DataView;
 			}
 			
+			ddlSearchBy.DataTextField = "Text";
+			ddlSearchBy.DataValueField = "Value";
 			ddlSearchBy.DataSource = lst;
 			
 			this.DataBind();
@@ -162,10 +164,12 @@ namespace MelraLin.Utils
 		public void OnSearch(object sender, CommandEventArgs e )
 		{
 			dgFilter.DataView = this.DataView;
+			// A new search replaces the filter of the one before.
+			dgFilter.RowFilter = "";
 			try
 			{
-				// A bad filter expression is only traced. The RowFilter is still saved to
-				// ViewState and SearchApply is still raised.
+				// A bad filter expression is only traced, and it is dropped from the view and from
+				// the RowFilter saved to ViewState. SearchApply is still raised.
 				dgFilter.AddFilter( ddlSearchBy.SelectedItem.Value, txtValue.Text );
 				dgFilter.Apply();
 				DataView = dgFilter.DataView;
@@ -173,6 +177,9 @@ namespace MelraLin.Utils
 			catch (Exception gg)
 			{
 				Trace.Warn("dddd"+gg.Message + dgFilter.RowFilter);
+				dgFilter.RowFilter = "";
+				if ( DataView != null )
+					DataView.RowFilter = "";
 			}
 
 			Trace.Warn( "RowFilter",  dgFilter.RowFilter  );
