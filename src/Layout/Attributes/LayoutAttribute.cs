@@ -113,7 +113,7 @@ namespace MelraLin.Layout.Attributes
 		/// <summary>
 		/// CELLPADDING attribute 
 		/// </summary>
-		protected int _CellPadding = 0;
+		protected int _CellPadding = -1;
 		/// <summary>
 		/// CELLPADDING attribute 
 		/// </summary>
@@ -126,7 +126,7 @@ namespace MelraLin.Layout.Attributes
 		/// <summary>
 		/// CELLSPACING attribute 
 		/// </summary>
-		protected int _CellSpacing = 0;
+		protected int _CellSpacing = -1;
 		/// <summary>
 		/// CELLSPACING attribute 
 		/// </summary>
@@ -151,8 +151,8 @@ namespace MelraLin.Layout.Attributes
 			_Height = CUtil.GetNodeAttribute (xnNode, "height");
 			_Style = CUtil.GetNodeAttribute (xnNode, "style");
 			_ClassName = CUtil.GetNodeAttribute (xnNode, "class");
-			// Absent or non-numeric values leave the field at its previous value (-1 for border on
-			// a new instance), since parse failures are swallowed.
+			// Absent or non-numeric values leave the field at its previous value (-1 for border,
+			// cellspacing and cellpadding on a new instance), since parse failures are swallowed.
 			try
 			{
 				_Border = int.Parse (CUtil.GetNodeAttribute (xnNode, "border"));
@@ -164,8 +164,6 @@ namespace MelraLin.Layout.Attributes
 			_BorderColor = CUtil.GetNodeAttribute (xnNode, "bordercolor");
 			try
 			{
-				// Cellspacing and cellpadding default to 0, not -1, so a new instance exports both
-				// as "0" even when the source had none.
 				_CellSpacing = int.Parse (CUtil.GetNodeAttribute (xnNode, "cellspacing"));
 			}
 			catch{}
@@ -198,8 +196,7 @@ namespace MelraLin.Layout.Attributes
 				CUtil.SetNodeAttribute (xnNode, "bgcolor", _BgColor);
 			if (_BorderColor != "")
 				CUtil.SetNodeAttribute (xnNode, "bordercolor", _BorderColor);
-			// The -1 checks here only suppress output if a caller assigns -1 explicitly, since
-			// import never sets it.
+			// -1 means "no cellspacing or cellpadding attribute", as for border.
 			if (_CellSpacing != -1)
 				CUtil.SetNodeAttribute (xnNode, "cellspacing", _CellSpacing.ToString ());
 			if (_CellPadding != -1)

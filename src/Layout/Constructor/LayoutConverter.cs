@@ -178,7 +178,9 @@ namespace MelraLin.Layout.Constructor
 		protected int GetCellCount ()
 		{
 			int Result = 0;
-			// Rows[0] throws when the layout has no rows, before the null check is reached.
+			// A layout with no rows has no cells.
+			if (_Layout.Rows.Count == 0)
+				return Result;
 			Container.Row Row = (Container.Row) _Layout.Rows[0];
 			if (Row == null)
 				return Result;
