@@ -59,13 +59,13 @@ namespace MelraLin.Tests
 		static string[] BrokenFile()
 		{
 			string FilePath = HttpContext.Current.Server.MapPath(Settings.WorkspaceRoot + Settings.TranslationsPath + Settings.GlobalTranslationsFileName + ".xml");
-			string Whole = File.ReadAllText(FilePath);
-			File.WriteAllText(FilePath, Whole.Substring(0, Whole.Length / 2));
+			string Whole = File.ReadAllText(FilePath), Half = Whole.Substring(0, Whole.Length / 2);
+			File.WriteAllText(FilePath, Half);
 			Translation Global = new Translation(Settings.GlobalTranslationsFileName, "en");
 			string During = Global.Translate("You_are_here", "?") + "|" + Global.Translate("Unknown_Key", "u");
 			string Left = File.ReadAllText(FilePath);
 			File.WriteAllText(FilePath, Whole);
-			return new[] { During, (Left == Whole.Substring(0, Whole.Length / 2)).ToString(), Global.Translate("You_are_here", "?") };
+			return new[] { During, (Left == Half).ToString(), Global.Translate("You_are_here", "?") };
 		}
 
 		[Fact]
