@@ -137,9 +137,7 @@ namespace MelraLin.Kernel
 			
 			if (objID == null) return 0;
 			
-			int	id = 0;
-			id=int.Parse(objID.ToString());
-			return id;
+			return int.Parse(objID.ToString());
 		}
 		///////////////////////////////////////////////////////////////////////
 		//	Description	: Method getLastID

@@ -149,7 +149,7 @@ namespace MelraLin.Kernel
                 // The control must derive from WebPartControl. A load or cast failure shows the
                 // error text in place of the part and hides the command buttons.
                 _WebPartControl = (WebPartControl)Page.LoadControl(WebPart.ControlUrl);
-                ((WebPartControl)_WebPartControl).Error += new EventHandler(HandleError) ;
+                _WebPartControl.Error += new EventHandler(HandleError) ;
                 _WebPartControl.WebPart = this.WebPart;
                 _WebPartControl.Permission = Permission;
             }
@@ -346,7 +346,7 @@ namespace MelraLin.Kernel
             string strFc = "Sender= {0};Event= {1}; EventType={2};<br> Description={3}";
             strWarning = string.Format(strFc, sender.ToString(), e.ToString(), e.GetType().ToString(), ex.ToString());
             // Pipe Trace to webpartcontainer
-            _WebPartControl.ErrorMessage += strWarning + "<br/>"; ;
+            _WebPartControl.ErrorMessage += strWarning + "<br/>";
             // The error log is appended to a file in App_Data, which the site does not serve; the
             // lock keeps concurrent requests from opening it at once. Another write failure here
             // escapes the handler before ClearError runs.

@@ -36,7 +36,6 @@ namespace MelraLin.Utils
 
 		private void Application_EndRequest(Object source, EventArgs e)
 		{
-			HttpContext      app = ((HttpApplication)source).Context;
 		}
 
 		public void Dispose()
