@@ -50,17 +50,17 @@ namespace MelraLin.Kernel
 			cmd.Connection = conn;
 			SqlDataAdapter databaseCommand = new SqlDataAdapter();
 			databaseCommand.SelectCommand = cmd;
-			DataSet dsProjects = new DataSet();
+			DataSet dsResult = new DataSet();
 			try
 			{
-				databaseCommand.Fill(dsProjects);
+				databaseCommand.Fill(dsResult);
 			}
 			catch(Exception e)
 			{
 				System.Console.WriteLine(e.StackTrace);
 				throw;
 			}
-			return dsProjects;
+			return dsResult;
 		}
 
 		///////////////////////////////////////////////////////////////////////
@@ -71,17 +71,17 @@ namespace MelraLin.Kernel
 		{
 			SqlDataAdapter databaseCommand = new SqlDataAdapter();
 			databaseCommand.SelectCommand = cmd;
-			DataSet dsProjects = new DataSet();
+			DataSet dsResult = new DataSet();
 			try
 			{
-				databaseCommand.Fill(dsProjects);
+				databaseCommand.Fill(dsResult);
 			}
 			catch(Exception e)
 			{
 				System.Console.WriteLine(e.StackTrace);
 				throw;
 			}
-			return dsProjects;
+			return dsResult;
 		}
 
 		///////////////////////////////////////////////////////////////////////
@@ -196,10 +196,10 @@ namespace MelraLin.Kernel
 			cmd.Connection = conn;
 			SqlDataAdapter databaseCommand = new SqlDataAdapter();
 			databaseCommand.SelectCommand = cmd;
-			DataSet dsProjects = new DataSet();
+			DataSet dsResult = new DataSet();
 			try
 			{
-				databaseCommand.Fill(dsProjects);
+				databaseCommand.Fill(dsResult);
 			}
 			catch	
 			{
@@ -208,8 +208,8 @@ namespace MelraLin.Kernel
 
 			ArrayList	columns  = new ArrayList();
 
-			for (int i = 0; i < dsProjects.Tables[0].Columns.Count; i++)
-				columns.Add(dsProjects.Tables[0].Columns[i].ColumnName);
+			for (int i = 0; i < dsResult.Tables[0].Columns.Count; i++)
+				columns.Add(dsResult.Tables[0].Columns[i].ColumnName);
 
 			return columns;
 		}
@@ -223,10 +223,10 @@ namespace MelraLin.Kernel
 			cmd.Connection = conn;
 			SqlDataAdapter databaseCommand = new SqlDataAdapter();
 			databaseCommand.SelectCommand = cmd;
-			DataSet dsProjects = new DataSet();
+			DataSet dsResult = new DataSet();
 			try
 			{
-				databaseCommand.Fill(dsProjects);
+				databaseCommand.Fill(dsResult);
 			}
 			catch(Exception e)
 			{
@@ -236,8 +236,8 @@ namespace MelraLin.Kernel
 
 			ArrayList	columns  = new ArrayList();
 
-			for (int i = 0; i < dsProjects.Tables[0].Columns.Count; i++)
-				columns.Add(dsProjects.Tables[0].Columns[i].DataType.Name);
+			for (int i = 0; i < dsResult.Tables[0].Columns.Count; i++)
+				columns.Add(dsResult.Tables[0].Columns[i].DataType.Name);
 
 			return columns;
 		}
@@ -365,12 +365,12 @@ namespace MelraLin.Kernel
 			string		sqlStr = "SELECT " + fieldName + " FROM users WHERE username=@login";
 			SqlCommand	cmd = new SqlCommand(sqlStr, Conn);
 			cmd.Parameters.AddWithValue("@login", login ?? "");
-			DataSet		currentChoice = db_ExecuteCommand(cmd);
-			if (currentChoice.Tables[0].Rows.Count == 0) return "";
-			string		isadmin= "" + currentChoice.Tables[0].Rows [0].ItemArray.GetValue(0);
+			DataSet		dsResult = db_ExecuteCommand(cmd);
+			if (dsResult.Tables[0].Rows.Count == 0) return "";
+			string		fieldValue= "" + dsResult.Tables[0].Rows [0].ItemArray.GetValue(0);
 
-			if ("" + isadmin == null) return "";
-			else return "" + isadmin;
+			if ("" + fieldValue == null) return "";
+			else return "" + fieldValue;
 		}
 		///////////////////////////////////////////////////////////////////////
 		//	Description	: Method getAnyField
@@ -381,14 +381,14 @@ namespace MelraLin.Kernel
 			string		sqlStr = "SELECT " + fieldName + " FROM " + tableName + " WHERE "+idName+"=@idValue";
 			SqlCommand	cmd = new SqlCommand(sqlStr, Conn);
 			cmd.Parameters.AddWithValue("@idValue", idValue ?? "");
-			DataSet		currentChoice = db_ExecuteCommand(cmd);
+			DataSet		dsResult = db_ExecuteCommand(cmd);
 
 			try
 			{
-				string		isadmin= "" + currentChoice.Tables[0].Rows [0].ItemArray.GetValue(0);
+				string		fieldValue= "" + dsResult.Tables[0].Rows [0].ItemArray.GetValue(0);
 
-				if ("" + isadmin == null) return "";
-				else return "" + isadmin;
+				if ("" + fieldValue == null) return "";
+				else return "" + fieldValue;
 			}
 			catch (Exception)
 			{

@@ -734,12 +734,12 @@ namespace MelraLin.Kernel
 		/// there; they stay set for later calls on the same cached portal. The portal is locked
 		/// meanwhile, so a concurrent call with other flags waits.
 		/// </summary>
-		public XmlDocument GetXmlDocument(bool IsAddDefaultTitle, bool IsAddSpecified)
+		public XmlDocument GetXmlDocument(bool IsAddDefaultTitle, bool IsAddHidden)
 		{
 			lock (this)
 			{
 				this._IsAddDefaultTitle = IsAddDefaultTitle;
-				this._IsAddHidden = IsAddSpecified;
+				this._IsAddHidden = IsAddHidden;
 				
 				XmlDocument xdDocument = new XmlDocument();
 				XmlNode xnPortal = this.GetXmlNode(xdDocument);			

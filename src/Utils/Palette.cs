@@ -180,23 +180,23 @@ namespace MelraLin.Utils
 
 				// The name attribute falls back to the id when it is absent.
 				if ( nodeName == null )
-					ID = nodeID.Value;
+					Name = nodeID.Value;
 				else
-					ID = nodeName.Value;
+					Name = nodeName.Value;
 
-				Name = nodeID.Value;
+				ID = nodeID.Value;
 				
 				if ( nodeColor != null )
 					FGColor = nodeColor.InnerText.Trim();
 				if ( nodeBGColor != null )
 					BGColor = nodeBGColor.InnerText.Trim();
 
-				// The variables are swapped back on purpose: ID receives the id attribute and Name
-				// receives the name (or the id). This mirrors the attributes that Save writes.
+				// ID receives the id attribute and Name the name (or the id), mirroring the
+				// attributes that Save writes.
 				pClass = new PaletteClass();
-				pClass.ID		= Name;
+				pClass.ID		= ID;
 				pClass.Color	= FGColor;
-				pClass.Name		= ID;
+				pClass.Name		= Name;
 				pClass.BGColor	= BGColor;
 				
 				_Classes.Add( pClass );

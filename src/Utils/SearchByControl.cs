@@ -174,9 +174,9 @@ namespace MelraLin.Utils
 				dgFilter.Apply();
 				DataView = dgFilter.DataView;
 			}
-			catch (Exception gg)
+			catch (Exception ex)
 			{
-				Trace.Warn("dddd"+gg.Message + dgFilter.RowFilter);
+				Trace.Warn("dddd"+ex.Message + dgFilter.RowFilter);
 				dgFilter.RowFilter = "";
 				if ( DataView != null )
 					DataView.RowFilter = "";
