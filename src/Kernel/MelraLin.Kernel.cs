@@ -644,24 +644,24 @@ namespace MelraLin.Kernel
 
             // this is special case if it is just for admin system = to Portal Builder
             // load special parking dashboard
-            _SharedDashboard = FindDashboardByID("__Shared__");
+            _SharedDashboard = FindDashboardByID(Dashboard.SharedDashboardID);
             if (_SharedDashboard == null)
             {
-                _SharedDashboard = PrepareHiddenDashboard("__Shared__", "MasterPage");
+                _SharedDashboard = PrepareHiddenDashboard(Dashboard.SharedDashboardID, "MasterPage");
                 _Dashboards.Add(_SharedDashboard);
             }
 
-            _ParkingDashboard = FindDashboardByID("__Parking__");
+            _ParkingDashboard = FindDashboardByID(Dashboard.ParkingDashboardID);
             if (_ParkingDashboard == null)
             {
-                _ParkingDashboard = PrepareHiddenDashboard("__Parking__", "ParkingPage");
+                _ParkingDashboard = PrepareHiddenDashboard(Dashboard.ParkingDashboardID, "ParkingPage");
                 _Dashboards.Add(_ParkingDashboard);
             }
 
-            _ModalDashboard = FindDashboardByID("__Modal__");
+            _ModalDashboard = FindDashboardByID(Dashboard.ModalDashboardID);
             if (_ModalDashboard == null)
             {
-                _ModalDashboard = PrepareHiddenDashboard("__Modal__", "ModalPage");
+                _ModalDashboard = PrepareHiddenDashboard(Dashboard.ModalDashboardID, "ModalPage");
                 _Dashboards.Add(_ModalDashboard);
             }
 

@@ -323,12 +323,12 @@ namespace MelraLin.Kernel
             if (!IsMinimized)
             {
                 ibMinimize.ToolTip = "Minimize";
-                ibMinimize.ImageUrl = "Images/Kernel/minus.gif";
+                ibMinimize.ImageUrl = PortalConst.strImage_Minus;
             }
             else
             {
                 ibMinimize.ToolTip = "Maximize";
-                ibMinimize.ImageUrl = "Images/Kernel/plus.gif";
+                ibMinimize.ImageUrl = PortalConst.strImage_Plus;
             }
             //
             // User Settings Button Configruation

@@ -144,7 +144,7 @@ namespace MelraLin.Kernel.Component
 
 		public TextBox()
 		{
-			this.Display = "TextBox";
+			this.Display = DisplayConst.TextBox;
 		}
 
 		public override void LoadFromXmlNode(XmlNode xnItem)
@@ -180,7 +180,7 @@ namespace MelraLin.Kernel.Component
 
 		public CheckBox()
 		{
-			this.Display = "CheckBox";
+			this.Display = DisplayConst.CheckBox;
 		}
 
 		public override void LoadFromXmlNode(XmlNode xnItem)
@@ -215,7 +215,7 @@ namespace MelraLin.Kernel.Component
 
 		public ColorBox() 
 		{
-			this.Display = "ColorBox";
+			this.Display = DisplayConst.ColorBox;
 		}
 
 		public override void LoadFromXmlNode(XmlNode xnItem)
@@ -246,7 +246,7 @@ namespace MelraLin.Kernel.Component
 
 		public CSSBox() 
 		{
-			this.Display = "CSSBox";
+			this.Display = DisplayConst.CSSBox;
 		}
 
 		public override void LoadFromXmlNode(XmlNode xnItem)
@@ -404,7 +404,7 @@ namespace MelraLin.Kernel.Component
 
 		public SelectGroup()
 		{
-			this.Display = "SelectGroup";
+			this.Display = DisplayConst.SelectGroup;
 		}
 
 		public override void LoadFromXmlNode(XmlNode xnItem)
